@@ -37,7 +37,7 @@ public class Database : MonoBehaviour {
 	string levelData = string.Empty;
 	
 	// php locations
-	string baseURL = "http://203.0.113.10/php/";
+	string baseURL = GlobalData.ServerURL ?? "http://203.0.113.10/php/";
 	string totalDownloadsURL = "shared_stats.php";
 	string ratedLevelURL = "rated_level.php";
 	string saveLevelURL = "save_level.php";

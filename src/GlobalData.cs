@@ -8,6 +8,12 @@ public class GlobalData
 	public static readonly float CAMERA_LITE_OFFSET = 0.39f;
 	public static bool isLiteVersion = false;
 	
+	/// <summary>
+	/// The levels server's address (ends in "/php/"). When set before the scene is made, Database
+	/// and UserNamePopup post there instead of their own addresses.
+	/// </summary>
+	public static string ServerURL = null;
+	
 	//Universal Variables
 	public static readonly int GRID_SIZE = 32; //px
 	public static readonly int COLUMNS = 26;

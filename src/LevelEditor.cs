@@ -69,3 +69,17 @@ public class BoolArray
 		return array[y,x];
 	}
 }
+
+/// <summary>
+/// Whether the player may use the level editor; saved by HandleData.
+/// </summary>
+public static class LevelEditor
+{
+	static bool editorUnlocked = false;
+	
+	public static bool EditorUnlocked
+	{
+		get{return editorUnlocked;}
+		set{editorUnlocked = value;}
+	}
+}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ExitGames.Client.Photon;
 
 /// <summary>
 /// One popup object serves every message. Each Init* method hides what it doesn't use and sets the
@@ -60,14 +59,14 @@ public class MessagePopup : Menu {
 		close = InitButton(messagePopup.transform, close, quadPrefab, new Vector3(0, -0.88f, 0), errorPopupItemDepth, horizontal, vertical, 1, 1, true, "CLOSE");
 		
 		// Add a text label to the popup button:
-		AddText(close.transform.position, "CLOSE", "Close", GlobalData.Scale(34), NormalTextColor, close.transform);
+		AddText(close.transform.position, "CLOSE", "Close", GlobalData.Scale(34), GUIItem.NormalTextColor, close.transform);
 		
 		
 		// Initialize the apply button:
 		apply = InitButton(messagePopup.transform, apply, quadPrefab, new Vector3(0, -0.88f, 0), errorPopupItemDepth, horizontal, vertical, 1, 1, true, "APPLY");
 		
 		// Add a text label to the popup button:
-		AddText(apply.transform.position, "APPLY", "Apply", GlobalData.Scale(34), NormalTextColor, apply.transform);
+		AddText(apply.transform.position, "APPLY", "Apply", GlobalData.Scale(34), GUIItem.NormalTextColor, apply.transform);
 		
 		
 		// Create background:
@@ -93,13 +92,13 @@ public class MessagePopup : Menu {
 		// Initialize the unlock shared levels popup button
 		unlockShared = InitButton(messagePopup.transform, unlockShared, quadPrefab, popup.transform.position + new Vector3(0f, 0.9f, 0), errorPopupItemDepth, 22, 1, 1, 1, true, "UNLOCK_SHARED");
 		// Add a text label to the button:
-		AddText(unlockShared.transform.position, "UNLOCK_SHARED", "Unlock all levels -", GlobalData.Scale(34), NormalTextColor, unlockShared.transform);
+		AddText(unlockShared.transform.position, "UNLOCK_SHARED", "Unlock all levels -", GlobalData.Scale(34), GUIItem.NormalTextColor, unlockShared.transform);
 		// The label is anchored and aligned left so it grows right from the offset Enable gives
 		// it.
 		UpdateText("UNLOCK_SHARED", TextAnchor.MiddleLeft);
 		UpdateText("UNLOCK_SHARED", TextAlignment.Left);
 		// Add a text label to the button:
-		AddText(unlockShared.transform.position, "UNLOCK_SHARED_POINTS", "Get 250", GlobalData.Scale(34), SCORE_COLOR_DARK, unlockShared.transform);
+		AddText(unlockShared.transform.position, "UNLOCK_SHARED_POINTS", "Get 250", GlobalData.Scale(34), GUIItem.SCORE_COLOR_DARK, unlockShared.transform);
 		UpdateText("UNLOCK_SHARED_POINTS", TextAnchor.MiddleLeft);
 		UpdateText("UNLOCK_SHARED_POINTS", TextAlignment.Left);
 		// Add child to button
@@ -108,12 +107,12 @@ public class MessagePopup : Menu {
 		// Initialize the restore unlock popup button
 		restoreUnlocks = InitButton(messagePopup.transform, restoreUnlocks, quadPrefab, popup.transform.position + new Vector3(0f, 0.0f, 0), errorPopupItemDepth, 22, 1, 1, 1, true, "RESTORE_UNLOCKS");
 		// Add a text label to the button:
-		AddText(restoreUnlocks.transform.position, "RESTORE_UNLOCKS", "Restore purchase", GlobalData.Scale(34), NormalTextColor, restoreUnlocks.transform);
+		AddText(restoreUnlocks.transform.position, "RESTORE_UNLOCKS", "Restore purchase", GlobalData.Scale(34), GUIItem.NormalTextColor, restoreUnlocks.transform);
 		
 		// Initialize the unlock social levels popup button
 		socialUnlocks = InitButton(messagePopup.transform, socialUnlocks, quadPrefab, popup.transform.position + new Vector3(0f, 0.0f, 0), errorPopupItemDepth, 22, 1, 1, 1, true, "SOCIAL_UNLOCKS");
 		// Add a text label to the button:
-		AddText(socialUnlocks.transform.position, "SOCIAL_UNLOCKS", "Unlock with a facebook post", GlobalData.Scale(34), NormalTextColor, socialUnlocks.transform);
+		AddText(socialUnlocks.transform.position, "SOCIAL_UNLOCKS", "Unlock with a facebook post", GlobalData.Scale(34), GUIItem.NormalTextColor, socialUnlocks.transform);
 		
 		
 		// Create background:
@@ -123,11 +122,11 @@ public class MessagePopup : Menu {
 		
 		
 		// Initialize messages:
-		AddText(popup.transform.position, "MESSAGE", "Message", GlobalData.Scale(28), NormalTextColor, popup.transform);
+		AddText(popup.transform.position, "MESSAGE", "Message", GlobalData.Scale(28), GUIItem.NormalTextColor, popup.transform);
 		// RATETAG stays empty unless InitRateMessage is called with twoTags.
-		AddText(popup.transform.position, "RATETAG", "RateTag", GlobalData.Scale(23), NormalTextColor, popup.transform);
+		AddText(popup.transform.position, "RATETAG", "RateTag", GlobalData.Scale(23), GUIItem.NormalTextColor, popup.transform);
 		
-		AddText(points.transform.position + new Vector3(0.5f, 0f, 0), "SCORE", "0", GlobalData.Scale(38), SCORE_COLOR_DARK, points.transform);
+		AddText(points.transform.position + new Vector3(0.5f, 0f, 0), "SCORE", "0", GlobalData.Scale(38), GUIItem.SCORE_COLOR_DARK, points.transform);
 		// This takes the last text quad added, so the SCORE AddText must stay directly above. The
 		// same holds for SCORE_ANIM below.
 		scoreTotal = textQuads[textQuads.Count-1];
@@ -135,7 +134,7 @@ public class MessagePopup : Menu {
 		
 		scoreTotal.TextQuad.AddComponent<ScoreAnimation>().TextQuad = scoreTotal;
 		
-		AddText(points.transform.position + new Vector3(0.5f,0f,0), "SCORE_ANIM", string.Empty, GlobalData.Scale(38), SCORE_ANIM_COLOR_DARK, points.transform);
+		AddText(points.transform.position + new Vector3(0.5f,0f,0), "SCORE_ANIM", string.Empty, GlobalData.Scale(38), GUIItem.SCORE_ANIM_COLOR_DARK, points.transform);
 		UpdateText("SCORE_ANIM", TextAnchor.MiddleLeft);
 		
 		scoreTotal.TextQuad.GetComponent<ScoreAnimation>().AnimationQuad = textQuads[textQuads.Count-1];

@@ -39,10 +39,10 @@ public class PausePopup : Menu {
 		
 		
 		// Add a text label to the popup buttons:
-		AddText(close.transform.position, "CONTINUE", "Continue", GlobalData.Scale(34), NormalTextColor, close.transform);
-		AddText(music.transform.position, "MUSIC", "Music", GlobalData.Scale(34), NormalTextColor, music.transform);
-		AddText(sound.transform.position, "SOUND", "Sound", GlobalData.Scale(34), NormalTextColor, sound.transform);
-		AddText(quit.transform.position, "QUIT", "Back to menu", GlobalData.Scale(34), NormalTextColor, quit.transform);
+		AddText(close.transform.position, "CONTINUE", "Continue", GlobalData.Scale(34), GUIItem.NormalTextColor, close.transform);
+		AddText(music.transform.position, "MUSIC", "Music", GlobalData.Scale(34), GUIItem.NormalTextColor, music.transform);
+		AddText(sound.transform.position, "SOUND", "Sound", GlobalData.Scale(34), GUIItem.NormalTextColor, sound.transform);
+		AddText(quit.transform.position, "QUIT", "Back to menu", GlobalData.Scale(34), GUIItem.NormalTextColor, quit.transform);
 		
 		
 		// Create background:

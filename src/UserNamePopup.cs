@@ -24,7 +24,7 @@ public class UserNamePopup : Menu
 
 	private WWW www;
 	private WWWForm form;
-	private string baseURL = "http://levels.example/php/";
+	private string baseURL = GlobalData.ServerURL ?? "http://levels.example/php/";
 	private string nameExistsURL =  "name_exists.php";
 
 	private bool verifyingName;
