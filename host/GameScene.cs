@@ -94,7 +94,8 @@ public static class GameScene
 	}
 	
 	/// <summary>
-	/// The objects a player could see: active, and drawn by an enabled renderer or a text.
+	/// The objects a player could see: active, and drawn by an enabled renderer or a text that is
+	/// not empty or transparent.
 	/// </summary>
 	public static List<GameObject> VisibleObjects()
 	{
@@ -103,7 +104,7 @@ public static class GameScene
 		{
 			if (!obj.activeInHierarchy) continue;
 			TextMesh text = obj.GetComponent<TextMesh>();
-			if ((obj.renderer != null && obj.renderer.enabled) || (text != null && !string.IsNullOrEmpty(text.text)))
+			if (text != null ? !string.IsNullOrEmpty(text.text) && text.color.a > 0f : obj.renderer != null && obj.renderer.enabled)
 				visible.Add(obj);
 		}
 		return visible;
@@ -130,14 +131,21 @@ public static class GameScene
 			"  popup: " + (manager == null ? string.Empty : manager.CurrentPopupName) +
 			"  state: " + (GameManager.Instance == null ? string.Empty : GameManager.Instance.CurrentGameState.ToString()));
 		List<string> names = new List<string>();
+		Dictionary<string, int> counts = new Dictionary<string, int>();
 		foreach (GameObject obj in VisibleObjects())
 		{
 			TextMesh text = obj.GetComponent<TextMesh>();
-			if (text != null && !string.IsNullOrEmpty(text.text))
+			if (text != null)
 				show.AppendLine("text " + obj.name + ": " + text.text.Replace("\n", "\\n"));
-			else names.Add(obj.name);
+			else if (counts.ContainsKey(obj.name)) counts[obj.name]++;
+			else
+			{
+				counts[obj.name] = 1;
+				names.Add(obj.name);
+			}
 		}
-		show.AppendLine("objects: " + string.Join(", ", names));
+		// Each name once, in the order first seen, with its count when there are several.
+		show.AppendLine("objects: " + string.Join(", ", names.ConvertAll(name => counts[name] > 1 ? name + " x" + counts[name] : name)));
 		return show.ToString();
 	}
 	
@@ -154,13 +162,18 @@ public static class GameScene
 			Wait(Number(words[1]));
 			return string.Empty;
 		case "click":
-			if (words.Length == 3 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float x) && !char.IsLetter(words[2][0]))
+			if (words.Length == 3 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float x) && float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
 			{
-				Press(new Vector3(x, Number(words[2]), 0f), 0f);
+				Press(new Vector3(x, y, 0f), 0f);
 				return string.Empty;
 			}
-			Vector3? pixel = PixelOf(words[1], words.Length > 2 ? (int)Number(words[2]) : 0);
-			if (pixel == null) return "no visible object " + words[1] + "\n";
+			// A name may hold spaces; a last word that is a number is the index.
+			int index = 0;
+			int nameWords = words.Length - 1;
+			if (nameWords > 1 && int.TryParse(words[words.Length - 1], out index)) nameWords--;
+			string name = string.Join(" ", words, 1, nameWords);
+			Vector3? pixel = PixelOf(name, index);
+			if (pixel == null) return "no visible object " + name + "\n";
 			Press(pixel.Value, 0f);
 			return string.Empty;
 		case "hold":

@@ -1,7 +1,8 @@
 /*
  * The start of the game: sets up the scene, then reads one command a line from standard input
  * until the input ends or the game quits. Options: --data DIR (Application.persistentDataPath) and
- * --server URL (the levels server's address).
+ * --server URL (the levels server's address,
+ * by default the stand-in's on this machine, port 8080).
  */
 using System;
 using System.IO;
@@ -12,7 +13,8 @@ public static class Program
 	public static void Main(string[] args)
 	{
 		string data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "game");
-		string server = null;
+		// The levels server stand-in on this machine, unless --server says otherwise.
+		string server = "http://127.0.0.1:8080/php/";
 		for (int i = 0; i + 1 < args.Length; i++)
 		{
 			if (args[i] == "--data") data = args[++i];
@@ -24,7 +26,14 @@ public static class Program
 		string line;
 		while (!Application.QuitRequested && (line = Console.ReadLine()) != null)
 		{
-			Console.Write(GameScene.Run(line));
+			try
+			{
+				Console.Write(GameScene.Run(line));
+			}
+			catch (FormatException)
+			{
+				Console.WriteLine("bad command: " + line);
+			}
 		}
 	}
 }

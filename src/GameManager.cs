@@ -368,12 +368,10 @@ public class GameManager : MonoBehaviour
 	
 	Line CreateLine()
 	{
-		GameObject lineObject = new GameObject("Line");
+		GameObject lineObject = (GameObject)Instantiate(Resources.Load("Prefabs/Level/Line"));
+		lineObject.name = "Line";
 		lineObject.transform.parent = lineHolder.transform;
-		lineObject.AddComponent<LineRenderer>();
-		lineObject.AddComponent<Entity>();
-		Line line = lineObject.AddComponent<Line>();
 		lineObjects.Add(lineObject);
-		return line;
+		return lineObject.GetComponent<Line>();
 	}
 }

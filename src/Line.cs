@@ -2,11 +2,11 @@ using UnityEngine;
 
 /// <summary>
 /// A line a ball draws behind itself while the player holds. GameManager keeps a pool of them
-/// (LineObjects); every ball is attached to one (Ball.CurrentLine). A line is idle (parked off the
-/// board, free when no ball holds it), drawing (from where drawing started to the ball), drawn (a
-/// straight wall other balls bounce off) or fading (after a hit; balls ignore it). Its Entity
-/// direction is the way the ball went, so a line pointing EAST or WEST is horizontal. Ball reads
-/// the bounds of its LineRenderer.
+/// (LineObjects, made from Prefabs/Level/Line); every ball is attached to one (Ball.CurrentLine).
+/// A line is idle (parked off the board, free when no ball holds it), drawing (from where drawing
+/// started to the ball), drawn (a straight wall other balls bounce off) or fading (after a hit;
+/// balls ignore it). Its Entity direction is the way the ball went, so a line pointing EAST or WEST
+/// is horizontal. Ball reads the bounds of its LineRenderer.
 /// </summary>
 public class Line : MonoBehaviour
 {
@@ -42,10 +42,6 @@ public class Line : MonoBehaviour
 		lineRenderer.useWorldSpace = true;
 		lineRenderer.SetVertexCount(2);
 		lineRenderer.SetWidth(WIDTH, WIDTH);
-		if(LevelData.Materials != null)
-		{
-			lineRenderer.material = LevelData.Materials[4];
-		}
 		Park();
 	}
 	

@@ -626,13 +626,6 @@ public void InitAssets() {
 				LevelData.CurrentServerLevel = levels[levelClicked];
 				LevelData.CurrentLevel = -1;
 				
-				// Asks whether the player rated this level before (ServerLevel.LevelRated), so
-				// its end can skip the rating popup.
-				WWWForm ratedForm = new WWWForm();
-				ratedForm.AddField("user_id", HandleData.UserName);
-				ratedForm.AddField("level_id", levels[levelClicked].LevelID);
-				Database.Instance.GetRatedLevel(ratedForm);
-				
 				manager.StartTransition(manager.gameObject.GetComponent<InGameMenu>());
 			}
 			else {

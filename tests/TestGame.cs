@@ -20,7 +20,8 @@ public static class TestGame
 			if (type.TypeInitializer != null && !type.IsGenericTypeDefinition) type.TypeInitializer.Invoke(null, null);
 		}
 		data = data ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-		GameScene.Create(data, server);
+		// Without a levels server, a closed port on this machine: requests fail at once.
+		GameScene.Create(data, server ?? "http://127.0.0.1:1/php/");
 		return data;
 	}
 	
