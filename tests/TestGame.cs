@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 using Xunit;
 
@@ -17,12 +18,32 @@ public static class TestGame
 	{
 		foreach (Type type in typeof(GlobalData).Assembly.GetTypes())
 		{
-			if (type.TypeInitializer != null && !type.IsGenericTypeDefinition) type.TypeInitializer.Invoke(null, null);
+			if (type.IsGenericTypeDefinition) continue;
+			// An initialiser to the default value (`static int taps = 0;`) leaves no code in the type initialiser.
+			foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (!field.IsLiteral && !field.IsInitOnly) field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+			}
+			if (type.TypeInitializer != null) RunAgain(type.TypeInitializer);
 		}
 		data = data ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		// Without a levels server, a closed port on this machine: requests fail at once.
 		GameScene.Create(data, server ?? "http://127.0.0.1:1/php/");
 		return data;
+	}
+	
+	/// <summary>
+	/// Runs a type initializer's code again: on .NET, Invoke on one that already ran does nothing.
+	/// </summary>
+	static void RunAgain(ConstructorInfo initializer)
+	{
+		DynamicMethod method = new DynamicMethod("RunAgain", null, Type.EmptyTypes, typeof(TestGame).Module, true);
+		ILGenerator il = method.GetILGenerator();
+		il.Emit(OpCodes.Ldc_I8, (long)initializer.MethodHandle.GetFunctionPointer());
+		il.Emit(OpCodes.Conv_I);
+		il.EmitCalli(OpCodes.Calli, CallingConventions.Standard, typeof(void), Type.EmptyTypes, null);
+		il.Emit(OpCodes.Ret);
+		((Action)method.CreateDelegate(typeof(Action)))();
 	}
 	
 	/// <summary>
