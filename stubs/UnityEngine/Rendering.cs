@@ -164,7 +164,6 @@ namespace UnityEngine
 
 		public Shader shader { get; set; }
 		public Vector2 mainTextureScale { get; set; } = Vector2.one;
-		public Vector2 mainTextureOffset { get; set; } = Vector2.zero;
 
 		public Material(Shader shader)
 		{
@@ -176,7 +175,6 @@ namespace UnityEngine
 			name = source.name;
 			shader = source.shader;
 			mainTextureScale = source.mainTextureScale;
-			mainTextureOffset = source.mainTextureOffset;
 			foreach (KeyValuePair<string, Color> p in source.colors) colors[p.Key] = p.Value;
 			foreach (KeyValuePair<string, float> p in source.floats) floats[p.Key] = p.Value;
 			foreach (KeyValuePair<string, Texture> p in source.textures) textures[p.Key] = p.Value;
@@ -243,24 +241,6 @@ namespace UnityEngine
 			Pixels[y * width + x] = color;
 		}
 
-		public Color GetPixel(int x, int y)
-		{
-			x = Mathf.Clamp(x, 0, width - 1);
-			y = Mathf.Clamp(y, 0, height - 1);
-			return Pixels[y * width + x];
-		}
-
-		/// <summary>Sets every pixel, rows from the bottom.</summary>
-		public void SetPixels(Color[] colors)
-		{
-			Array.Copy(colors, Pixels, Math.Min(colors.Length, Pixels.Length));
-		}
-
-		public Color[] GetPixels()
-		{
-			return (Color[])Pixels.Clone();
-		}
-
 		/// <summary>Uploads to the GPU in Unity; nothing to do here.</summary>
 		public void Apply() { }
 	}
@@ -292,7 +272,6 @@ namespace UnityEngine
 		public TextAlignment alignment = TextAlignment.Left;
 		public float lineSpacing = 1f;
 		public int fontSize;
-		public float characterSize = 1f;
 		public Color color = Color.white;
 		public Font font;
 	}
