@@ -196,11 +196,13 @@ public class Database : MonoBehaviour {
 	}
 	
 	IEnumerator DownloadSuccess(WWW _www, bool loadLevel) {
+		// this request's form, before another request replaces the field
+		WWWForm loadForm = form;
 		yield return _www;
 		
 		if (_www.error == null) {
 			if (loadLevel) {
-				_www = new WWW(baseURL + loadLevelURL, form);
+				_www = new WWW(baseURL + loadLevelURL, loadForm);
 				
 				StartCoroutine(LoadLevelSuccess(_www));
 			}
@@ -349,7 +351,13 @@ public class Database : MonoBehaviour {
 	}
 	
 	IEnumerator PreloadLevelSuccess(WWW _www, ServerLevel[] levels, int index) {
+		string[] batchIDs = levelIDs;
 		yield return _www;
+		
+		// a newer list has started loading and counts its own levels
+		if (batchIDs != levelIDs) {
+			yield break;
+		}
 		
 		if (_www.error == null) {
 			levels[index] = new ServerLevel(_www.text);

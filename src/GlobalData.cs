@@ -101,8 +101,7 @@ public class GlobalData
 	
 	public static Vector2 TopLeft( float orthographicSize, float x, float y )
 	{
-		// Computed lazily on first use. BottomRight has no such check and relies on SetResolution
-		// having already run.
+		// Computed lazily on first use, here and in BottomRight.
 		if (screen_resolution == 0f)
 			SetResolution();
 		// With orthographicSize 5, aspect 1.5 and x = y = 0, this gives (-7.5, 5).
@@ -111,6 +110,8 @@ public class GlobalData
 	
 	public static Vector2 BottomRight( float orthographicSize, float x, float y )
 	{
+		if (screen_resolution == 0f)
+			SetResolution();
 		return new Vector2((orthographicSize*screen_resolution)+x,(-orthographicSize)+y);
 	}
 	

@@ -204,6 +204,11 @@ public static class HandleData
 			{
 				levelsUnlocked += (3-(levelsUnlocked-SinglePlayerLevelsPlayed));
 			}
+			// Never unlocks more levels than exist.
+			if( levelsUnlocked > LevelData.TextAssets.Length)
+			{
+				levelsUnlocked = LevelData.TextAssets.Length;
+			}
 		}
 	}
 	
@@ -251,8 +256,13 @@ public static class HandleData
 		
 		if( LevelsUnlocked > 10 )
 		{
-			// For example, oldCount 20 with 18 played gives 20 + (3 - 2) = 21.
+			// For example, oldCount 20 with 18 played gives 20 + (3 - 2) = 21,
+			// at most the new level count.
 			LevelsUnlocked = oldCount + (3-(oldCount-levels));
+			if( LevelsUnlocked > LevelData.TextAssets.Length)
+			{
+				LevelsUnlocked = LevelData.TextAssets.Length;
+			}
 		}
 		else
 		{

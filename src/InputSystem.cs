@@ -60,6 +60,11 @@ public class InputSystem : MonoBehaviour
 					if (Input.GetKeyDown(KeyCode.R))
 					{
 						GameManager.Instance.LevelSystem.ResetLevel();
+						// As the retry button does, the trophy's tap count goes back to zero.
+						if (MenuManager.Instance.PreviousMenuName == "LevelSelectMenu" && MenuManager.Instance.CurrentMenuName == "InGameMenu")
+						{
+							((InGameMenu) (MenuManager.Instance.CurrentMenu)).UpdateClickCount(0);
+						}
 					}
 				}
 				

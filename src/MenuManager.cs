@@ -497,11 +497,15 @@ using UnityEngine;
 								fadeOutLevelName = false;
 							}
 							
-							levelNameQuad.UpdateText(levelName, SetPositionMiddle(0.5f, 0.5f, -8f, 1f, 1f, null));
-							levelNameQuad.Enable();
-							
-							fadeInLevelName = true;
-							fadeOutLevelName = false;
+							// A level without a name keeps its name quad hidden.
+							if (levelName != string.Empty)
+							{
+								levelNameQuad.UpdateText(levelName, SetPositionMiddle(0.5f, 0.5f, -8f, 1f, 1f, null));
+								levelNameQuad.Enable();
+								
+								fadeInLevelName = true;
+								fadeOutLevelName = false;
+							}
 						}
 						// level select
 						else if (transitionMenuName == "LevelSelectMenu")

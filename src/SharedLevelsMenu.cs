@@ -315,7 +315,8 @@ public void InitAssets() {
 	
 	/// <summary>
 	/// A non-null array ends loading. A full tenth slot means another page may exist: numLevels
-	/// grows by 10 and numPages becomes, e.g., 20/10 = 2, which enables the right arrow. Last
+	/// covers the pages up to this one and one more, and numPages becomes, e.g., 20/10 = 2 on page
+	/// 0, which enables the right arrow. Last
 	/// played (tab 3) never pages. A null array clears the preview and hides every thumbnail and
 	/// highlight instead.
 	/// </summary>
@@ -332,7 +333,7 @@ public void InitAssets() {
 			}
 			else {
 				arrowRight.Enable();
-				numLevels += 10;
+				numLevels = (currentPage + 2) * 10;
 				numPages = Mathf.CeilToInt((float)numLevels / (numHorizontal * numVertical));
 			}
 		}
@@ -515,6 +516,7 @@ public void InitAssets() {
 	public override void Update() {
 		if (updateTimer.GetStart() && updateTimer.ExceedsLimit(true)) {
 			if (tabActive == 4) {
+				UpdateTab(tabActive);
 				LoadCodeLevels();
 			}
 			else {
@@ -595,14 +597,15 @@ public void InitAssets() {
 	}
 	
 	/// <summary>
-	/// Runs when the player has a credit or shared play is unlocked. The level ID is put at the
+	/// Does nothing unless the selected slot holds a level. Runs when the player has a credit or
+	/// shared play is unlocked. The level ID is put at the
 	/// front of last played: with ten IDs, inserting makes eleven and index 10, the oldest, is
 	/// dropped; an ID already in the list keeps its place. A download is recorded only for a
 	/// logged-in player who is not the author, and a credit is spent only when shared play is still
 	/// locked. Without credit, the lite build opens GiftMenu; otherwise a buy popup appears.
 	/// </summary>
 	private void StartLevel() {
-		if (levels != null) {
+		if (levels != null && levelClicked != -1 && levels[levelClicked] != null) {
 			if (HandleData.SharedCredits > 0 || HandleData.SharedUnlocked) {
 				LevelData.ConvertStringToLevel(levels[levelClicked].LevelData);
 				
@@ -747,7 +750,7 @@ public void InitAssets() {
 	
 	/// <summary>
 	/// A four-character entry is searched as a level code and any other non-empty entry as a user
-	/// ID. With an empty entry, no request is made although load icons are shown.
+	/// ID. With an empty entry, no request is made and loading ends, so an empty grid shows.
 	/// </summary>
 	private void LoadCodeLevels() {
 		EnableLoadData();
@@ -759,6 +762,9 @@ public void InitAssets() {
 			else {
 				Database.Instance.LoadUserIDLevels(codeLevels, manager.GetComponent<CodePopup>().Code, currentPage);
 			}
+		}
+		else {
+			ResetLoadData();
 		}
 	}
 	

@@ -441,6 +441,18 @@ public class RulesTests
 		Assert.Equal(0, LevelData.LevelObjectsLayer.GetIndex(3, 10));
 	}
 	
+	// GlobalData
+	
+	[Fact]
+	public void ScreenSizeIsTheWholeScreenAlsoBeforeTheResolutionIsSet()
+	{
+		GlobalData.screen_resolution = 0f;
+		Vector2 size = GlobalData.ScreenSize(5f, 1f, 2f);
+		// 1024x768: 5 * 4/3 on each side of the centre, 5 above and below.
+		Assert.Equal(40f / 3f, size.x, 4);
+		Assert.Equal(-10f, size.y, 4);
+	}
+	
 	// MenuManager
 	
 	[Fact]

@@ -162,6 +162,22 @@ public class SharedLevelsTests : IDisposable
 	}
 	
 	[Fact]
+	public void APreviewClickWithNoLevelSelectedStartsNothing()
+	{
+		Publish("ann", "Alpha");
+		Start();
+		OpenShared();
+		
+		// Empty space beside the grid, then the preview.
+		TestGame.Run("click 20 380", "wait 1", "click playIcon", "wait 2");
+		Assert.Empty(UnityEngine.Engine.Exceptions);
+		Assert.Equal("SharedLevelsMenu", CurrentMenu);
+		Assert.Contains("text LevelName: Alpha\n", TestGame.Run("click thumbnail", "wait 1", "show"));
+		TestGame.Run("click playIcon", "wait 4");
+		Assert.Equal("InGameMenu", CurrentMenu);
+	}
+	
+	[Fact]
 	public void AnEmptyListShowsNotFound()
 	{
 		Start();
@@ -201,6 +217,20 @@ public class SharedLevelsTests : IDisposable
 		Assert.Contains("thumbnail x2,", shown);
 		Assert.Contains("text LevelName: Gamma\n", shown);
 		Assert.Contains("text UserName: ann\n", shown);
+	}
+	
+	[Fact]
+	public void SearchLeftWithoutACodeLoadsNothingAndLeavesTheTabsWorking()
+	{
+		Publish("ann", "Alpha");
+		Start();
+		OpenShared();
+		
+		// Search closed with no code, and the menu opened again on that tab.
+		TestGame.Run("click Search", "wait 1", "click CLOSE", "wait 1", "click back", "wait 3", "click Shared", "wait 3");
+		Assert.Equal("SharedLevelsMenu", CurrentMenu);
+		Assert.DoesNotContain("loadIcon", TestGame.Run("show"));
+		Assert.Contains("text LevelName: Alpha\n", TestGame.Run("click Newest", "wait 1", "show"));
 	}
 	
 	#endregion
