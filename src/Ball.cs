@@ -322,7 +322,7 @@ public class Ball : MonoBehaviour
 				}
 
 				//skip our own line while it is being drawn or right after a collision
-				if(lineObject == currentLine.transform.gameObject && (drawingLine || justCollided))
+				if(lineObject == currentLine.gameObject && (drawingLine || justCollided))
 				{
 					continue;
 				}
@@ -399,7 +399,7 @@ public class Ball : MonoBehaviour
 		for(objIter = 0; objIter < objectsInLineForCollision.Count; objIter++)
 		{
 			levelObject = objectsInLineForCollision[objIter];
-			if(levelObject != null && levelObject.gameObject.activeInHierarchy)
+			if(levelObject != null && levelObject.activeInHierarchy)
 			{
 				tempEntity = levelObject.GetComponent<Entity>();
 				tempUpDown = levelObject.GetComponent<UpDown>();

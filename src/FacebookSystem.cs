@@ -10,10 +10,6 @@ public class FacebookSystem : MonoBehaviour
 	private string message = string.Empty;
 	private SocialSession session;
 	
-	public FacebookSystem()
-	{
-	}
-	
 	void Start()
 	{
 		

@@ -22,7 +22,7 @@ public class GiftMenu  : Menu {
 		
 		InitBackButton(giftMenu.transform);
 
-		InitBackground(giftMenu.transform, this.backgroundTex);
+		InitBackground(giftMenu.transform, backgroundTex);
 		GUIQuads.Add(giftScreen = ((GameObject) Instantiate(quadPrefab)).transform.GetComponent<GUIQuad>());
 		// The lite edition shows the buy screen here and the "Buy Ichi!" label below; the same
 		// button serves both editions.

@@ -61,7 +61,7 @@ public class GlobalData
 	{
 		if( char.IsLetter(c) || char.IsNumber(c) || char.IsPunctuation(c) || char.IsWhiteSpace(c) )
 		{
-			if( c != "'"[0] && c != "\""[0] && c != "\\"[0] && c != "/"[0] )
+			if( c != '\'' && c != '"' && c != '\\' && c != '/' )
 			{
 				return true;
 			}

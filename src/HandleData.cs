@@ -1,5 +1,4 @@
 using UnityEngine;
-using System;
 using System.Collections.Generic;
 using System.IO;
 
@@ -317,7 +316,7 @@ public static class HandleData
 			levelsPlayed[index] = medal;
 			score += medal;
 		}
-		else if( (medal) > levelsPlayed[index])
+		else if( medal > levelsPlayed[index])
 		{
 			score += (medal-levelsPlayed[index]);
 			levelsPlayed[index] = medal;
@@ -434,10 +433,10 @@ public static class HandleData
 	{
 		tempData = rawData;
 		
-		tempRows = tempData.Split("\n"[0]);
+		tempRows = tempData.Split('\n');
 		for( rowIter = 0; rowIter < tempRows.Length; rowIter ++ )
 		{
-			tempColumns = tempRows[rowIter].Split("|"[0]);
+			tempColumns = tempRows[rowIter].Split('|');
 			
 			switch(tempColumns[0])
 			{
@@ -452,10 +451,10 @@ public static class HandleData
 	{
 		tempData = rawData;
 		
-		tempRows = tempData.Split("\n"[0]);
+		tempRows = tempData.Split('\n');
 		for( rowIter = 0; rowIter < tempRows.Length; rowIter ++ )
 		{
-			tempColumns = tempRows[rowIter].Split("|"[0]);
+			tempColumns = tempRows[rowIter].Split('|');
 			
 			// A line without '|' marks the older positional format. The whole string is reparsed
 			// by ConvertData and the loop stops. GetData never ends with an empty line, but an
@@ -637,7 +636,7 @@ public static class HandleData
 	{
 		if( data != string.Empty)
 		{
-			tempIndex = data.Split(","[0]);
+			tempIndex = data.Split(',');
 			for( indexIter = 0; indexIter < tempIndex.Length; indexIter++)
 			{
 				original.Add( tempIndex[indexIter] );
@@ -649,7 +648,7 @@ public static class HandleData
 	{
 		if( data != string.Empty)
 		{
-			tempIndex = data.Split(","[0]);
+			tempIndex = data.Split(',');
 			for( indexIter = 0; indexIter < tempIndex.Length; indexIter++)
 			{
 				if( original.Length > indexIter)
@@ -710,7 +709,7 @@ public static class HandleData
 				string name = SetData( GetString("SaveData") );
 				
 				// A full-version save without a name takes only the UserName from the lite save.
-				if( name == string.Empty || name == String.Empty )
+				if( name == string.Empty )
 				{
 					if( HasKey("SaveDataLite") )
 					{

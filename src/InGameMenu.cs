@@ -84,7 +84,7 @@ public class InGameMenu : Menu {
     }
 
     public void UpdateClickCount(int _count) {
-        this.count = _count;
+        count = _count;
 
         // GetTrophy returns 1 to 3 for bronze, silver and gold. Any other value leaves the display
         // as it was.
@@ -93,22 +93,22 @@ public class InGameMenu : Menu {
                 trophy.SetTexture(trophies[0]);
                 // Bronze has no lower award, so there is no count to show.
                 tapCount.Disable();
-				break;
-			case 2:
-					trophy.SetTexture(trophies[1]);
-				// Shows the taps left before the award drops to bronze, using limit index 1. With
-				// a limit of 10 and 4 taps used, it shows 6.
-				UpdateText("TAPS_LEFT", (TrophyData.GetTrophyLimit(LevelData.CurrentLevel, 1) - count).ToString());
-				UpdateText("TAPS_LEFT", GUIItem.LETTER_B);
+                break;
+            case 2:
+                trophy.SetTexture(trophies[1]);
+                // Shows the taps left before the award drops to bronze, using limit index 1. With
+                // a limit of 10 and 4 taps used, it shows 6.
+                UpdateText("TAPS_LEFT", (TrophyData.GetTrophyLimit(LevelData.CurrentLevel, 1) - count).ToString());
+                UpdateText("TAPS_LEFT", GUIItem.LETTER_B);
                 tapCount.Enable();
-				break;
-			case 3:
-				trophy.SetTexture(trophies[2]);
-				// Shows the taps left before the award drops to silver, using limit index 0.
-				UpdateText("TAPS_LEFT", (TrophyData.GetTrophyLimit(LevelData.CurrentLevel, 0) - count).ToString());
-				UpdateText("TAPS_LEFT", GUIItem.LETTER_A);
+                break;
+            case 3:
+                trophy.SetTexture(trophies[2]);
+                // Shows the taps left before the award drops to silver, using limit index 0.
+                UpdateText("TAPS_LEFT", (TrophyData.GetTrophyLimit(LevelData.CurrentLevel, 0) - count).ToString());
+                UpdateText("TAPS_LEFT", GUIItem.LETTER_A);
                 tapCount.Enable();
-				break;
+                break;
         }
     }
 

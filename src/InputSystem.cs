@@ -83,7 +83,7 @@ public class InputSystem : MonoBehaviour
 					if (!optionTouched)
 					{	
 						// check for release of mouse button
-						if ((Input.GetKeyUp(KeyCode.Space) || Input.GetMouseButtonUp(0)))
+						if (Input.GetKeyUp(KeyCode.Space) || Input.GetMouseButtonUp(0))
 						{
 							// The first release after a level loads only starts it and does not
 							// count as a tap.
@@ -190,18 +190,18 @@ public class InputSystem : MonoBehaviour
 						
 						if (GameManager.Instance.LevelStarted)
 						{
-							if ((Input.GetKeyDown(KeyCode.Space) || Input.GetMouseButtonDown(0)))
+							if (Input.GetKeyDown(KeyCode.Space) || Input.GetMouseButtonDown(0))
 							{
 								inputTimer.Reset();
 								inputTimer.SetStart(true);
 							}
 							
-							if ((Input.GetKey(KeyCode.Space) || Input.GetMouseButton(0)))
+							if (Input.GetKey(KeyCode.Space) || Input.GetMouseButton(0))
 							{
-								 // drawingLine makes this fire once per hold: all lines reset,
-								 // then each unblocked ball leaves its line, takes a free one and
-								 // starts drawing.
-								 if (inputTimer.ExceedsLimit(false) && !drawingLine)
+								// drawingLine makes this fire once per hold: all lines reset,
+								// then each unblocked ball leaves its line, takes a free one and
+								// starts drawing.
+								if (inputTimer.ExceedsLimit(false) && !drawingLine)
 								{
 									// start line drawing attempt
 									GameManager.Instance.ResetAllLines(true);

@@ -79,7 +79,7 @@ public class LevelSelectMenu : Menu {
 		AddGiftScreen();
 
 		/***** PageIndicator *****/
-		InitPageIndicator(levelSelectMenu.transform, (int)(giftScreen == null ? 0 : 1));
+		InitPageIndicator(levelSelectMenu.transform, giftScreen == null ? 0 : 1);
 
 		/***** Transition *****/
 		trans = levelSelectMenu.AddComponent<ThumbnailTransition>();
@@ -220,7 +220,7 @@ public class LevelSelectMenu : Menu {
 							                   soon,
 							                   SetPositionMiddle((1f - horiWidth) * 0.5f + ((numHorizontal > 1 ? horiWidth / (numHorizontal - 1f) : 0f) * horiIter), vertOffset + (vertHeight / (numVertical - 1f) * vertIter), tempLevelQuad.transform.localScale.x, tempLevelQuad.transform.localScale.y, tempLevelQuad));
 							tempLevelQuad.SetAlpha(1f);
-							tempLevelQuad.GetComponent<GUIQuad>().Material.SetColor("_TintColor", GUIItem.NORMAL_COLOR);
+							tempLevelQuad.Material.SetColor("_TintColor", GUIItem.NORMAL_COLOR);
 						}
 						tempLevelQuad.Depth = menuItemDepth;
 						tempLevelQuad.SetBoundsScale(new Vector3(horiSides + 2, vertSides + 2, 0f));
@@ -316,7 +316,7 @@ public class LevelSelectMenu : Menu {
 		StartCoroutine(LoadThumbnails());
 
 		// Level 13 opens page 1. When the last level was current, the gift page opens instead.
-		currentPage = Mathf.FloorToInt(LevelData.CurrentLevel / factor);
+		currentPage = LevelData.CurrentLevel / factor;
 		if(LevelData.CurrentLevel == LevelData.TextAssets.Length - 1)
 			currentPage = numPages;
 		InitAssets();
@@ -353,7 +353,7 @@ public class LevelSelectMenu : Menu {
 		}
 
 		UpdatePageIndicator();
-		this.enabled = true;
+		enabled = true;
 	}
 
 	public override void Disable() {
@@ -369,6 +369,6 @@ public class LevelSelectMenu : Menu {
 		}
 		
 		DestroyAssets(levelSelectMenu);
-		this.enabled = false;
+		enabled = false;
 	}
 }

@@ -88,7 +88,7 @@ public class LevelTemplatePopup : Menu {
 				tempLevelQuad.Init(parent, "thumbnail",
 					GameManager.Instance.ThumbnailSystem.GetThumbnail(LevelData.TemplateTextAssets[currentLevel].text, false, false),
 					SetPositionMiddle((1-horiWidth)*0.5f+(numHorizontal>1?horiWidth/(numHorizontal-1f):0)*horiIter,
-					                                           vertOffset+vertHeight/((float)(numVertical-1))*vertIter,
+					                                           vertOffset+vertHeight/(numVertical-1f)*vertIter,
 					                                           tempLevelQuad.transform.localScale.x, tempLevelQuad.transform.localScale.y, tempLevelQuad));
 				tempLevelQuad.Depth = errorPopupItemDepth;
 				// A 3x3-sided button gets a 5x5 hit area.

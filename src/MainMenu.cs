@@ -181,7 +181,7 @@ public class MainMenu : Menu {
 		if(GlobalData.AdsEnabled)
 		   GameManager.Instance.AdvertSystem.ShowBanner();
 		HandleData.UpdateSharedStats();
-		this.enabled = true;
+		enabled = true;
 	}
 
 	public override void Disable() {
@@ -189,6 +189,6 @@ public class MainMenu : Menu {
 		if(GlobalData.AdsEnabled)
 			GameManager.Instance.AdvertSystem.HideBanner();
 		DestroyAssets(startMenu);
-		this.enabled = false;
+		enabled = false;
 	}
 }

@@ -453,7 +453,7 @@ public class Menu : MonoBehaviour
 		{
 			if (textQuads[textQuadIterator].ID == id)
 			{
-				return (textQuads[textQuadIterator].TextComponent.text);
+				return textQuads[textQuadIterator].TextComponent.text;
 			}
 		}
 		return string.Empty;
@@ -465,7 +465,7 @@ public class Menu : MonoBehaviour
 		{
 			if (textQuads[textQuadIterator].ID == id)
 			{
-				return (textQuads[textQuadIterator].TextComponent.text.Length);
+				return textQuads[textQuadIterator].TextComponent.text.Length;
 			}
 		}
 		return 0;
@@ -483,7 +483,7 @@ public class Menu : MonoBehaviour
 		for (charIterator = 0; charIterator < Input.inputString.Length; charIterator++)
 		{
 			c = Input.inputString[charIterator];
-			if (c == "\b"[0])
+			if (c == '\b')
 			{
 				if (GetText(id) == "Type to change name")
 				{
@@ -496,7 +496,7 @@ public class Menu : MonoBehaviour
 					((LevelEditorMenu)manager.CurrentMenu).LevelName = GetText(id);
 				}
 			}
-			else if ((c == "\n"[0]) || (c == "\r"[0]))
+			else if (c == '\n' || c == '\r')
 			{
 				((LevelEditorMenu)manager.CurrentMenu).LevelName = GetText(id);
 			}
@@ -635,8 +635,8 @@ public class Menu : MonoBehaviour
 						// (numHorizontal - 1); for 5 columns with horiWidth 0.6 the centres are
 						// 0.2, 0.35, 0.5, 0.65, 0.8. A single column or row uses step 0 to avoid
 						// dividing by zero.
-						tempLevelQuad.SetPosition(SetPositionMiddle((1f - horiWidth) * 0.5f + (numHorizontal > 1 ? horiWidth / (float)(numHorizontal - 1) : 0f) * horiIter,
-																	vertOffset + (numVertical > 1 ? vertHeight / (float)(numVertical - 1) : 0f) * vertIter,
+						tempLevelQuad.SetPosition(SetPositionMiddle((1f - horiWidth) * 0.5f + (numHorizontal > 1 ? horiWidth / (numHorizontal - 1) : 0f) * horiIter,
+																	vertOffset + (numVertical > 1 ? vertHeight / (numVertical - 1) : 0f) * vertIter,
 																	tempLevelQuad.transform.localScale.x, tempLevelQuad.transform.localScale.y, tempLevelQuad));
 						tempLevelQuad.Depth = menuItemDepth;
 						tempLevelQuad.transform.parent = parent;
@@ -650,7 +650,7 @@ public class Menu : MonoBehaviour
 						textQuads[textQuads.Count - 1].TextQuad.transform.parent = tempLevelQuad.transform;
 						levelTextQuads[levelTextQuads.Count - 1].Disable();
 						levelQuads.Add(tempLevelQuad);
-						tempLevelQuad.GetComponent<GUIQuad>().Material.SetColor("_TintColor", GUIItem.NO_COLOR);
+						tempLevelQuad.Material.SetColor("_TintColor", GUIItem.NO_COLOR);
 					}
 				}
 			}
@@ -708,7 +708,7 @@ public class Menu : MonoBehaviour
 			tempImageQuad.Disable();
 		}
 		imageQuads.Add(tempImageQuad);
-		tempImageQuad.GetComponent<GUIQuad>().Material.SetColor("_TintColor", GUIItem.NO_COLOR);
+		tempImageQuad.Material.SetColor("_TintColor", GUIItem.NO_COLOR);
 	}
 	
 	protected void InitImages()

@@ -443,8 +443,8 @@ using UnityEngine;
 				// update banner pos
 				if (bannerQuad != null)
 				{
-					bannerQuad.transform.position = SetPositionMiddle(0.5f, (float) bannerQuadSize.z, -7f, 
-					 							  (float) bannerQuadSize.x, (float) bannerQuadSize.y, bannerQuad);
+					bannerQuad.transform.position = SetPositionMiddle(0.5f, bannerQuadSize.z, -7f, 
+					 							  bannerQuadSize.x, bannerQuadSize.y, bannerQuad);
 				}
 				
 				transitionState++;
@@ -616,8 +616,8 @@ using UnityEngine;
 					// update banner pos
 					if (bannerQuad != null)
 					{
-						bannerQuad.transform.position = SetPositionMiddle(0.5f, (float) bannerQuadSize.z, -7f, 
-					 							  (float) bannerQuadSize.x, (float) bannerQuadSize.y, bannerQuad);
+						bannerQuad.transform.position = SetPositionMiddle(0.5f, bannerQuadSize.z, -7f, 
+					 							  bannerQuadSize.x, bannerQuadSize.y, bannerQuad);
 					}
 					
 					transitionState++;

@@ -231,7 +231,7 @@ public class RateTagPopup : Menu
             GameManager.Instance.FacebookSystem.vowels.Contains( GUIItem.TagNames[tag1][0].ToString() ) ? "n " : " " ) + GUIItem.TagNames[tag1] +
             ( tag2 > -1 ? " & " + GUIItem.TagNames[tag2] : string.Empty ) + " level with " + rating.ToString() + " star" + ( rating > 1 ? "s" : string.Empty ) +
             ". Check out '" + levelName + "' (" + levelID + ") by " + userID + ".";
-		manager.GetComponent<MessagePopup>().InitRateMessage( message, postMessage, tag2 > -1 ? true : false );
+		manager.GetComponent<MessagePopup>().InitRateMessage( message, postMessage, tag2 > -1 );
 	}
 	
 	public override void Enable()
@@ -242,9 +242,6 @@ public class RateTagPopup : Menu
 		{
 			GameManager.Instance.AdvertSystem.ShowInterstitial();
 			GameManager.Instance.AdvertSystem.HideBanner();
-		}
-		else
-		{
 		}
 		
 		manager.GetComponent<InGameMenu>().ResetPosition();

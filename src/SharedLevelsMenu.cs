@@ -80,7 +80,7 @@ public class SharedLevelsMenu : Menu {
 	/// <summary>
 	/// 30 degrees about the z axis, applied each time rotationTimer fires.
 	/// </summary>
-	private Vector3 loadRotation = new Vector3(0, 0, 0.5f * 60.0f);
+	private Vector3 loadRotation = new Vector3(0, 0, 30f);
 	private Timer rotationTimer = new Timer(0.08f);
 
 	/// <summary>
@@ -243,7 +243,7 @@ public void InitAssets() {
 			
 			GUIQuads.Add(tempLevelQuad = ((GameObject)Instantiate(quadPrefab)).transform.GetComponent<GUIQuad>());
 			GUIItem.AddTabButton(horiTabs[horiIter], vertSides, tempLevelQuad.gameObject, 1, 1, 0, 2);
-			tempLevelQuad.SetPosition(SetPositionMiddle((1.0f - totalWidth * GlobalData.INGAME_TILE_SIZE.x / (float)screenSize.x) * 0.5f + currentTotal * GlobalData.INGAME_TILE_SIZE.x / (float)screenSize.x - 0.028f + 0.015f * horiIter, 1, tempLevelQuad.transform.localScale.x, tempLevelQuad.transform.localScale.y, tempLevelQuad));
+			tempLevelQuad.SetPosition(SetPositionMiddle((1.0f - totalWidth * GlobalData.INGAME_TILE_SIZE.x / screenSize.x) * 0.5f + currentTotal * GlobalData.INGAME_TILE_SIZE.x / screenSize.x - 0.028f + 0.015f * horiIter, 1, tempLevelQuad.transform.localScale.x, tempLevelQuad.transform.localScale.y, tempLevelQuad));
 			tempLevelQuad.Depth = menuItemDepth;
 			tempLevelQuad.transform.parent = sharedLevelsMenu.transform;
 			tempLevelQuad.SetBoundsScale(new Vector3(horiTabs[horiIter] + 2, vertSides + 1, 0));
@@ -830,16 +830,12 @@ public void InitAssets() {
 	private void ResetPage() {
 		currentPage = 0;
 		numLevels = 10;
-		numPages = Mathf.CeilToInt((float)numLevels / (float)(numHorizontal * numVertical));
+		numPages = Mathf.CeilToInt((float)numLevels / (numHorizontal * numVertical));
 		arrowLeft.Disable();
 	}
 	
 	private bool PreviewClicked() {
-		if (preview.MouseTouch(GetPositionFromMouse(Input.mousePosition, menuItemDepth))) {
-			return true;
-		}
-		
-		return false;
+		return preview.MouseTouch(GetPositionFromMouse(Input.mousePosition, menuItemDepth));
 	}
 	
 	/// <summary>

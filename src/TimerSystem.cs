@@ -8,17 +8,17 @@ public class TimerSystem : MonoBehaviour {
     private void Update() {
         iter = 0;
         // Count is re-read on every pass, so a timer added during an update still runs this frame.
-        while (iter < this.timers.Count) {
-            this.timers[this.iter].Update();
-            this.iter++;
+        while (iter < timers.Count) {
+            timers[iter].Update();
+            iter++;
         }
     }
 
     public void AddTimer(Timer t) {
-        this.timers.Add(t);
+        timers.Add(t);
     }
 
     public void RemoveTimer(Timer t) {
-        this.timers.Remove(t);
+        timers.Remove(t);
     }
 }

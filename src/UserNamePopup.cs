@@ -144,7 +144,7 @@ public class UserNamePopup : Menu
 			if(Int32.TryParse(_www.text, out nameCheck))
 			{
 				// A reply of 1 or more means the name is taken. Anything lower counts as free.
-				if(Int32.Parse(_www.text) >= 1)
+				if(nameCheck >= 1)
 				{
 					UpdateText("EXISTS", Color.red);
 					UpdateText("EXISTS", "Already exists!");
@@ -192,7 +192,7 @@ public class UserNamePopup : Menu
 			Debug.LogError(_www.error);
 			// On a transport error the popup is replaced by the error popup. verifyingName stays
 			// set until the next Enable.
-			manager.CurrentPopup = base.GetComponent<ErrorPopup>();
+			manager.CurrentPopup = GetComponent<ErrorPopup>();
 			((ErrorPopup)manager.CurrentPopup).SetError(ErrorPopup.Error.NO_INTERNET);
 			
 			manager.CurrentPopup.Enable();
@@ -235,7 +235,7 @@ public class UserNamePopup : Menu
 		{
 			c = Input.inputString[i];
 			
-			if (c == "\b"[0])
+			if (c == '\b')
 			{
 				// Cut string
 				if (GetTextLength(id) > 0)
@@ -244,7 +244,7 @@ public class UserNamePopup : Menu
 				}
 			}
 			else 
-			if (c == "\n"[0] || c == "\r"[0])
+			if (c == '\n' || c == '\r')
 			{
 				CheckUserName();
 			}

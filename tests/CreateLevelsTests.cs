@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 4, create levels: the user levels menu, the level editor, saving, test play, publishing
+/// Create levels: the user levels menu, the level editor, saving, test play, publishing
 /// and removing levels, played through the host's scene as a player would, with the levels
 /// server stand-in on a free loopback port.
 /// </summary>

@@ -4,7 +4,7 @@ using System.Text;
 using Xunit;
 
 /// <summary>
-/// Issue 3, shared levels: browsing, searching, playing and rating the levels of the levels server
+/// Shared levels: browsing, searching, playing and rating the levels of the levels server
 /// stand-in (on a free loopback port), and the shared stats of the main menu. Played through the
 /// host's commands; levels are seeded by posting them to the stand-in as the game does.
 /// </summary>
