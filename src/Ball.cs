@@ -327,14 +327,14 @@ public class Ball : MonoBehaviour
 					continue;
 				}
 				
-				Bounds temp = lineObject.GetComponent<LineRenderer>().bounds;
+				Bounds lineBounds = lineObject.GetComponent<LineRenderer>().bounds;
 				
 				// The line's bounds are grown by the ball's size on every side.
-				if(transform.position.x >= temp.min.x - size && transform.position.x <= temp.max.x + size)
+				if(transform.position.x >= lineBounds.min.x - size && transform.position.x <= lineBounds.max.x + size)
 				{
-					if(transform.position.y >= temp.min.y - size && transform.position.y <= temp.max.y + size)
+					if(transform.position.y >= lineBounds.min.y - size && transform.position.y <= lineBounds.max.y + size)
 					{
-						if(MovingTowards(temp.center))
+						if(MovingTowards(lineBounds.center))
 						{
 							// A line pointing EAST or WEST bounces only balls moving vertically,
 							// and the other kind bounces only balls moving horizontally. The line
@@ -368,11 +368,11 @@ public class Ball : MonoBehaviour
 		//Loop through array elements and fetch triangle components
 		collidingWithWall = 0;
 
-		lineDrawingBlocked = false;
 		// Reset on every pass, so a block lasts only while the overlap lasts.
+		lineDrawingBlocked = false;
 		Vector2 arrayPosition = GetArrayPosition();
 
-		GameObject temp = null;
+		GameObject cellObject = null;
 
 		objectsInLineForCollision.Clear();
 
@@ -380,19 +380,19 @@ public class Ball : MonoBehaviour
 		// shows up in both loops, so it is listed twice.
 		for(xIter = 0; xIter < GlobalData.COLUMNS; xIter++)
 		{
-			temp = GameManager.Instance.LevelSystem.LevelGameObjects.GetObject((int)arrayPosition.y, xIter);
-			if(temp != null)
+			cellObject = GameManager.Instance.LevelSystem.LevelGameObjects.GetObject((int)arrayPosition.y, xIter);
+			if(cellObject != null)
 			{
-				objectsInLineForCollision.Add(temp);
+				objectsInLineForCollision.Add(cellObject);
 			}
 		}
 
 		for(yIter = 0; yIter < GlobalData.ROWS; yIter++)
 		{
-			temp = GameManager.Instance.LevelSystem.LevelGameObjects.GetObject(yIter, (int)arrayPosition.x);
-			if(temp != null)
+			cellObject = GameManager.Instance.LevelSystem.LevelGameObjects.GetObject(yIter, (int)arrayPosition.x);
+			if(cellObject != null)
 			{
-				objectsInLineForCollision.Add(temp);
+				objectsInLineForCollision.Add(cellObject);
 			}
 		}
 
@@ -482,12 +482,12 @@ public class Ball : MonoBehaviour
 		}
 	}
 
-	void EntityCollisionCheck(GameObject obj, Entity tempEntity)
+	void EntityCollisionCheck(GameObject obj, Entity entity)
 	{
-		switch(tempEntity.Type)
+		switch(entity.Type)
 		{
 			case Entity.EntityType.WALL:
-			if(CheckChannelCollision(obj, tempEntity.CollisionSize, false))
+			if(CheckChannelCollision(obj, entity.CollisionSize, false))
 			{
 				if(MovingTowards(previousPosition, obj.transform.position))
 				{
@@ -501,7 +501,7 @@ public class Ball : MonoBehaviour
 			//Triangle - Remember this is backwards.
 			case Entity.EntityType.ROTATOR:
 			case Entity.EntityType.TRIANGLE:
-				if(CheckChannelCollision(obj, tempEntity.CollisionSize, false))
+				if(CheckChannelCollision(obj, entity.CollisionSize, false))
 				{
 					if(drawingLine && MovingTowards(previousPosition, obj.transform.position))
 					{
@@ -512,12 +512,12 @@ public class Ball : MonoBehaviour
 				// between -3 and 3. Each pair of cases is one result taken mod 4: triangle 3
 				// against ball 0 gives 3, the same as -1. Cases -1, 3 and 0 bounce; the other two
 				// pairs turn.
-				switch((int)tempEntity.CurrentDirection - (int)entityComponent.CurrentDirection)
+				switch((int)entity.CurrentDirection - (int)entityComponent.CurrentDirection)
 				{
 					case -1: //reverse
 					case 3:
 					case 0:
-					if(CheckChannelCollision(obj, tempEntity.CollisionSize, false) && MovingTowards(previousPosition, obj.transform.position))
+					if(CheckChannelCollision(obj, entity.CollisionSize, false) && MovingTowards(previousPosition, obj.transform.position))
 					{
 						transform.position = previousPosition;
 						Reverse();
@@ -527,7 +527,7 @@ public class Ball : MonoBehaviour
 
 					case -2: //left
 					case 2:
-					if(CheckChannelCollision(obj, tempEntity.CollisionSize, true) && MovingTowards(previousPosition, obj.transform.position))
+					if(CheckChannelCollision(obj, entity.CollisionSize, true) && MovingTowards(previousPosition, obj.transform.position))
 					{
 						transform.position = obj.transform.position;
 						TurnLeft();
@@ -538,7 +538,7 @@ public class Ball : MonoBehaviour
 
 					case -3: //right
 					case 1:
-					if(CheckChannelCollision(obj, tempEntity.CollisionSize, true) && MovingTowards(previousPosition, obj.transform.position))
+					if(CheckChannelCollision(obj, entity.CollisionSize, true) && MovingTowards(previousPosition, obj.transform.position))
 					{
 						transform.position = obj.transform.position;
 						TurnRight();
@@ -551,7 +551,7 @@ public class Ball : MonoBehaviour
 
 			//Ring
 			case Entity.EntityType.RING:
-				if(CheckChannelCollision(obj, tempEntity.CollisionSize, false))
+				if(CheckChannelCollision(obj, entity.CollisionSize, false))
 				{
 					if(MovingTowards(previousPosition, obj.transform.position))
 					{
@@ -569,7 +569,7 @@ public class Ball : MonoBehaviour
 			//Spike
 			case Entity.EntityType.SPIKES:
 				// Spikes kill on any overlap, whatever the ball's direction.
-				if(CheckBoxCollision(obj, tempEntity.CollisionSize))
+				if(CheckBoxCollision(obj, entity.CollisionSize))
 				{
 					Death();
 					previousCollision = obj;
@@ -578,7 +578,7 @@ public class Ball : MonoBehaviour
 
 			//Breakable
 			case Entity.EntityType.BREAKABLE_BLOCK:
-				if(CheckChannelCollision(obj, tempEntity.CollisionSize, false))
+				if(CheckChannelCollision(obj, entity.CollisionSize, false))
 				{
 					if(MovingTowards(previousPosition, obj.transform.position))
 					{
@@ -603,11 +603,11 @@ public class Ball : MonoBehaviour
 
 			//Splitter
 			case Entity.EntityType.SPLITTER:
-				if(CheckChannelCollision(obj, tempEntity.CollisionSize, false))
+				if(CheckChannelCollision(obj, entity.CollisionSize, false))
 				{
 					if(MovingTowards(previousPosition, obj.transform.position))
 					{
-						switch((int)tempEntity.CurrentDirection - (int)entityComponent.CurrentDirection)
+						switch((int)entity.CurrentDirection - (int)entityComponent.CurrentDirection)
 						{
 							case -1:
 							case 3:
@@ -626,7 +626,7 @@ public class Ball : MonoBehaviour
 								// BallObjects. At the cap the ball bounces instead.
 								if(GameManager.Instance.BallObjects.Count < GlobalData.MAX_ACTIVE_BALLS)
 								{
-									newBall = (GameObject)Instantiate(LevelData.LevelPrefabs[4]);
+									newBall = (GameObject)Instantiate(LevelData.LevelPrefabs[(int)Entity.EntityType.BALL]);
 									newBall.GetComponent<Entity>().CurrentDirection = entityComponent.CurrentDirection;
 									newBall.transform.position = obj.transform.position;
 									newBall.GetComponent<Ball>().DisableParticleEmitter();
@@ -680,7 +680,7 @@ public class Ball : MonoBehaviour
 			case Entity.EntityType.TELEPORT1:
 			case Entity.EntityType.TELEPORT2:	
 			case Entity.EntityType.TELEPORT3:
-				if(CheckChannelCollision(obj, tempEntity.CollisionSize, false))
+				if(CheckChannelCollision(obj, entity.CollisionSize, false))
 				{
 					if(MovingTowards(previousPosition, obj.transform.position))
 					{
@@ -710,7 +710,7 @@ public class Ball : MonoBehaviour
 			
 			//Button
 			case Entity.EntityType.BUTTON:
-				if(CheckCircleCollision(obj, tempEntity.CollisionSize))
+				if(CheckCircleCollision(obj, entity.CollisionSize))
 				{
 					//Check if we've already used it.
 					if(!obj.GetComponent<Button>().Used)

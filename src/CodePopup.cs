@@ -93,10 +93,8 @@ public class CodePopup : Menu {
 		close.CheckPressed(GetPositionFromMouse(Input.mousePosition, errorPopupItemDepth));
 		
 		if(Input.GetMouseButtonUp(0)){
-			// Search goes through Close(), which runs the lookup. The close button below only
-			// clears the popup.
 			if(search.MouseTouch(GetPositionFromMouse(Input.mousePosition, errorPopupItemDepth))){
-				Close();
+				Search();
 			}
 			if(close.MouseTouch(GetPositionFromMouse(Input.mousePosition, errorPopupItemDepth))){
 				manager.CurrentPopup = null;
@@ -117,7 +115,7 @@ public class CodePopup : Menu {
 					UpdateText(id, GetText(id).Substring(0,GetTextLength(id)-1));
 				}
 			} else if(c == '\n' || c == '\r'){
-				Close();
+				Search();
 			} else if(GlobalData.CheckChar(c)){
 				if(GetText(id).Length < keyLimit){
 					UpdateText(id, GetText(id)+c);
@@ -130,7 +128,7 @@ public class CodePopup : Menu {
 	/// Casts the current menu to SharedLevelsMenu, so this popup must only be opened from that
 	/// menu.
 	/// </summary>
-	void Close(){
+	void Search(){
 		((SharedLevelsMenu)manager.CurrentMenu).EnableLoadData();
 		manager.CurrentPopup = null;
 		

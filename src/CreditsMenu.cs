@@ -23,7 +23,7 @@ public class CreditsMenu  : Menu
 		InitCreditsBackButton(creditsMenu.transform);
 		
 		GUIQuads.Add(credits = ((GameObject) Instantiate(quadPrefab)).transform.GetComponent<GUIQuad>());
-		// Scale is set before Init because SetPositionMiddle reads it to center the quad.
+		// Scale is set before Init because SetPositionMiddle takes its x and y as the size.
 		credits.transform.localScale = new Vector3(33.333333f, 25f, 1f);
 		credits.Init(creditsMenu.transform, "Credits",
 					 (Texture2D)Resources.Load("Textures/Menu/menuCredits"),
@@ -40,7 +40,7 @@ public class CreditsMenu  : Menu
 	
 	public override void Update()
 	{
-		// A release anywhere on screen returns to the main menu.
+		// A release over the back button returns to the main menu.
 		if(Input.GetMouseButtonUp(0))
 		{
 			BackToMainMenu();

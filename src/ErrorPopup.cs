@@ -21,7 +21,7 @@ public class ErrorPopup : Menu {
 	/// <summary>
 	/// Holds the first enum member (PUBLISH_FAILED) until SetError is called.
 	/// </summary>
-	private Error errorMsg;
+	private Error currentError;
 	
 	private GUIQuad error;
 	private GUIQuad background;
@@ -89,7 +89,7 @@ public class ErrorPopup : Menu {
 			if(error.MouseTouch(GetPositionFromMouse(Input.mousePosition, errorPopupItemDepth))){
 				// The press action must stay paired with the label SetError shows. With no default
 				// case, an unlisted error leaves the popup open when pressed.
-				switch(errorMsg){
+				switch(currentError){
 					case Error.PUBLISH_FAILED:
 						// Casts the current menu to LevelEditorMenu, so PUBLISH_FAILED must only
 						// be raised from the editor.
@@ -130,10 +130,10 @@ public class ErrorPopup : Menu {
 		}
 	}
 	
-	public void SetError(Error _errorMsg){
-		errorMsg = _errorMsg;
+	public void SetError(Error _error){
+		currentError = _error;
 		// Add new errors to both switches so the text and the action stay in step.
-		switch(errorMsg){
+		switch(currentError){
 			case Error.PUBLISH_FAILED:
 				UpdateText("ERROR",publishFailedText);
 				UpdateText("ERROR_BUTTON",publishFailedButtonText);

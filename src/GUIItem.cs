@@ -43,7 +43,7 @@ public static class GUIItem
 	private static Texture2D[] lineTextures = new Texture2D[4];
 	private static Texture2D starFull;
 	private static Texture2D starEmpty;
-	private static Texture2D[] tagTextures = new Texture2D[8];
+	private static Texture2D[] tagTextures = new Texture2D[GlobalData.NUMBER_OF_TAGS];
 	
 	public static void LoadResources()
 	{

@@ -35,7 +35,7 @@ public static class HandleData
 	static string tempData = string.Empty;
 	static string[] tempRows = null;
 	static string[] tempColumns = null;
-	static string[] tempIndex = null;
+	static string[] tempItems = null;
 	static string tempString = string.Empty;
 	
 	static int rowIter = 0;
@@ -69,7 +69,7 @@ public static class HandleData
 	{
 		get
 		{
-			int levelsPlayedCount = 0;
+			int playedCount = 0;
 			
 			// Uses the shared static indexIter. Reading this property inside a StringToIntArray or
 			// StringToStringList loop would disturb that loop.
@@ -77,10 +77,10 @@ public static class HandleData
 			{
 				if( levelsPlayed[indexIter] > 0 )
 				{
-					levelsPlayedCount ++;
+					playedCount ++;
 				}
 			}
-			return levelsPlayedCount;
+			return playedCount;
 		}
 	}
 	
@@ -325,9 +325,9 @@ public static class HandleData
 		SaveGame();
 	}
 	
-	public static void AddScore( int num )
+	public static void AddScore( int points )
 	{
-		score += num;
+		score += points;
 	}
 	
 	public static void AddID( string levelID )
@@ -636,10 +636,10 @@ public static class HandleData
 	{
 		if( data != string.Empty)
 		{
-			tempIndex = data.Split(',');
-			for( indexIter = 0; indexIter < tempIndex.Length; indexIter++)
+			tempItems = data.Split(',');
+			for( indexIter = 0; indexIter < tempItems.Length; indexIter++)
 			{
-				original.Add( tempIndex[indexIter] );
+				original.Add( tempItems[indexIter] );
 			}
 		}
 	}
@@ -648,12 +648,12 @@ public static class HandleData
 	{
 		if( data != string.Empty)
 		{
-			tempIndex = data.Split(',');
-			for( indexIter = 0; indexIter < tempIndex.Length; indexIter++)
+			tempItems = data.Split(',');
+			for( indexIter = 0; indexIter < tempItems.Length; indexIter++)
 			{
 				if( original.Length > indexIter)
 				{
-					original[indexIter] = (int)(float.Parse(tempIndex[indexIter]));
+					original[indexIter] = (int)(float.Parse(tempItems[indexIter]));
 				}
 			}
 		}

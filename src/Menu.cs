@@ -716,17 +716,17 @@ public class Menu : MonoBehaviour
 	}
 		
 	/// <summary>
-	/// The arrows sit at 0.5% and 99.5% of the width; zOffset is added to the vertical screen
+	/// The arrows sit at 0.5% and 99.5% of the width; yOffset is added to the vertical screen
 	/// fraction. Each starts disabled when it has no page to move to.
 	/// </summary>
-	protected void InitArrows(Transform parent, float zOffset)
+	protected void InitArrows(Transform parent, float yOffset)
 	{
 		GUIQuads.Add(arrowRight = ((GameObject)Instantiate(quadPrefab)).transform.GetComponent<GUIQuad>());
 		GUIQuads.Add(arrowLeft = ((GameObject)Instantiate(quadPrefab)).transform.GetComponent<GUIQuad>());
 		arrowRight.Init(parent, "arrowRight", (Texture2D)Resources.Load("Textures/Menu/Buttons/Arrows/arrow_right"), 
-						SetPositionMiddleRight(0.995f, 0.5f + zOffset, 4f, 4f, arrowRight));
+						SetPositionMiddleRight(0.995f, 0.5f + yOffset, 4f, 4f, arrowRight));
 		arrowLeft.Init(parent, "arrowLeft", (Texture2D)Resources.Load("Textures/Menu/Buttons/Arrows/arrow_left"), 
-						SetPositionMiddleLeft(0.005f, 0.5f + zOffset, 4f, 4f, arrowLeft));
+						SetPositionMiddleLeft(0.005f, 0.5f + yOffset, 4f, 4f, arrowLeft));
 		arrowRight.SoundEffect = "ButtonPress";
 		arrowLeft.SoundEffect = "ButtonPress";
 		

@@ -23,8 +23,8 @@ using UnityEngine;
 		
 		private Menu transitionMenu;
 		private GameObject transitionQuad;
-		private Texture2D transitionTexture1;
-		private Texture2D transitionTexture2;
+		private Texture2D coverTexture;
+		private Texture2D uncoverTexture;
 		/// <summary>
 		/// Drives the shader cutoff during both the cover and uncover phases; it starts out preset
 		/// to its limit.
@@ -311,13 +311,13 @@ using UnityEngine;
 				 													  transitionQuad);
 			
 			// load textures
-			transitionTexture1 = (Texture2D) Resources.Load("Textures/Effects/sketchfade");
-			transitionTexture2 = (Texture2D) Resources.Load("Textures/Effects/sketchfade_invert");
+			coverTexture = (Texture2D) Resources.Load("Textures/Effects/sketchfade");
+			uncoverTexture = (Texture2D) Resources.Load("Textures/Effects/sketchfade_invert");
 			
 			// load cutoff shader
 			transitionQuad.renderer.material = (Material) Resources.Load("Materials/transition");
 			transitionMaterial = transitionQuad.renderer.material;
-			transitionMaterial.mainTexture = transitionTexture1;
+			transitionMaterial.mainTexture = coverTexture;
 			// A cutoff of 1 is the resting value, which StopTransition restores after each
 			// transition.
 			transitionMaterial.SetFloat("_Cutoff", 1f);
@@ -431,7 +431,7 @@ using UnityEngine;
 				// reset transition timer, set fade-in texture
 				transitionTimer.Reset();
 				transitionTimer.SetStart(true);
-				transitionMaterial.mainTexture = transitionTexture1;
+				transitionMaterial.mainTexture = coverTexture;
 				transitionMaterial.SetFloat("_Cutoff", 1f - transitionTimer.GetPercentage());
 				
 				// update transition quad
@@ -643,7 +643,7 @@ using UnityEngine;
 				transitionTimer.SetStart(true);
 				// Uncover uses the inverted texture, with cutoff rising from 0 to 1 over the
 				// timer.
-				transitionMaterial.mainTexture = transitionTexture2;
+				transitionMaterial.mainTexture = uncoverTexture;
 				transitionMaterial.SetFloat("_Cutoff", transitionTimer.GetPercentage());
 				
 				transitionState++;

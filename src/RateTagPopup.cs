@@ -18,7 +18,7 @@ public class RateTagPopup : Menu
 	/// Eight tags in a 4 by 2 grid. The index is the tag id sent to RateLevel and used for sounds
 	/// and TagNames.
 	/// </summary>
-	private GUIQuad[] tags = new GUIQuad[8];
+	private GUIQuad[] tags = new GUIQuad[GlobalData.NUMBER_OF_TAGS];
 	private GameObject[] dashes = new GameObject[2];
 	
 	private int horizontal = 10;

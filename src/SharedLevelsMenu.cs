@@ -70,7 +70,7 @@ public class SharedLevelsMenu : Menu {
 	private List<GUIQuad> ratingQuads = new List<GUIQuad>();
 	private GUIQuad tempRating;
 	
-	private GUIQuad[] tags = new GUIQuad[8];
+	private GUIQuad[] tags = new GUIQuad[GlobalData.NUMBER_OF_TAGS];
 	private Vector3 baseTagPosition = new Vector3(-1.0f, 0.705f, -2.5f);
 	
 	private GUIQuad downloadsIcon;

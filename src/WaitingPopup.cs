@@ -22,7 +22,7 @@ public class WaitingPopup : Menu
 	private Vector3 loadRotation = new Vector3(0, 0, 30f);
 	private Timer rotationTimer = new Timer(0.08f);
 
-	private bool deletingLevel;
+	private bool waitingForServer;
 
 	public override void Init (MenuManager _manager)
 	{
@@ -55,15 +55,14 @@ public class WaitingPopup : Menu
 
 	public void DeleteLevel()
 	{
-		deletingLevel = true;
+		waitingForServer = true;
 		UpdateText("WAITING", "Removing level from server...");
 	}
 
 	public void PublishLevel()
 	{
-		// Uses the same flag as DeleteLevel, so an upload also keeps the popup open after the
-		// store stops waiting.
-		deletingLevel = true;
+		// As with DeleteLevel, the popup stays open after the store stops waiting.
+		waitingForServer = true;
 		UpdateText("WAITING", "Uploading level to the server...");
 	}
 
@@ -72,7 +71,7 @@ public class WaitingPopup : Menu
 		// With no purchase pending and no level operation flagged, the popup closes itself.
 		if(!GameManager.Instance.InAppPurchaseSystem.Waiting)
 		{	
-			if(!deletingLevel)
+			if(!waitingForServer)
 			{
 				rotationTimer.SetStart(false);
 				manager.CurrentPopup = null;
@@ -110,7 +109,7 @@ public class WaitingPopup : Menu
 
 		// Enable clears the flag and sets the store text. DeleteLevel or PublishLevel must
 		// therefore be called after Enable.
-		deletingLevel = false;
+		waitingForServer = false;
 
 		base.Enable();
 	}
