@@ -1,8 +1,7 @@
 /*
  * The start of the game: sets up the scene, then reads one command a line from standard input
  * until the input ends or the game quits. Options: --data DIR (Application.persistentDataPath) and
- * --server URL (the levels server's address,
- * by default the stand-in's on this machine, port 8080).
+ * --server URL (the levels server's address, by default the stand-in's on this machine, port 8080).
  */
 using System;
 using System.IO;

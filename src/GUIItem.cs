@@ -16,7 +16,7 @@ public static class GUIItem
 	public static readonly Color SCORE_ANIM_COLOR_DARK = new Color(0.2f, 0.6f, 0.2f, 1f);
 	public static readonly Color NUM_SHARED_COLOR = new Color(1f, 1f, 1f, 1f);
 	/// <summary>
-	/// Taps left before the gold (A) or silver (B) trophy is lost.
+	/// Colours of InGameMenu's taps-left count while the gold (A) or silver (B) trophy is in reach.
 	/// </summary>
 	public static readonly Color LETTER_A = new Color(1f, 0.84f, 0f, 1f);
 	public static readonly Color LETTER_B = new Color(0.78f, 0.78f, 0.8f, 1f);

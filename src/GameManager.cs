@@ -50,7 +50,7 @@ public class GameManager : MonoBehaviour
 	int deaths;
 	int ingameMusic;
 	
-	// The sibling components are added after this one, so they are looked up on first use.
+	// Some sibling components are added after this one, so all four are looked up on first use.
 	public FacebookSystem FacebookSystem { get { if(facebookSystem == null) facebookSystem = GetComponent<FacebookSystem>(); return facebookSystem; } }
 	public InputSystem InputSystem { get { if(inputSystem == null) inputSystem = GetComponent<InputSystem>(); return inputSystem; } }
 	public AdvertSystem AdvertSystem { get { if(advertSystem == null) advertSystem = GetComponent<AdvertSystem>(); return advertSystem; } }
@@ -325,15 +325,15 @@ public class GameManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Takes every line away, fading ones too when reset is true (else they finish fading).
+	/// Takes every line away, fading ones too when includeFading is true (else they finish fading).
 	/// Balls keep the lines they hold.
 	/// </summary>
-	public void ResetAllLines(bool reset)
+	public void ResetAllLines(bool includeFading)
 	{
 		foreach(GameObject lineObject in lineObjects)
 		{
 			Line line = lineObject.GetComponent<Line>();
-			if(line.IsFading && !reset)
+			if(line.IsFading && !includeFading)
 			{
 				continue;
 			}

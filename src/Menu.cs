@@ -172,7 +172,7 @@ public class Menu : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Builds a centred, untinted field whose rectangle is horizontalTX by height. Its hit area is
+	/// Builds a centred field, its own face hidden, whose rectangle is horizontalTX by height. Its hit area is
 	/// horizontalTX + 2 by verticalTX + 2, whatever height is.
 	/// </summary>
 	protected void InitTextField(GameObject prefab, int height)
@@ -211,11 +211,11 @@ public class Menu : MonoBehaviour
 	
 	/// <summary>
 	/// The button argument is overwritten at once and C# passes it by value, so callers must keep
-	/// the return value. position is added to the screen centre, and disable only tints the button;
-	/// it stays clickable as far as this code goes.
+	/// the return value. position is added to the screen centre, and hideFace hides the button's own
+	/// face, so it shows only its border and text.
 	/// </summary>
 	protected GUIQuad InitButton(Transform parent, GUIQuad button, GameObject prefab, Vector3 position, float depth, int horizontal, int vertical, float horizontalScale, float verticalScale,
-						bool disable, string id)
+						bool hideFace, string id)
 	{
 		GUIQuads.Add(button = ((GameObject)Instantiate(prefab)).transform.GetComponent<GUIQuad>());
 		GUIItem.AddRectangleButton(horizontal, vertical, button.gameObject, 1f, 1f, 0, 1);
@@ -224,7 +224,7 @@ public class Menu : MonoBehaviour
 		button.SetBoundsScale(new Vector3(horizontal + 2, vertical + 2, 1f));
 		button.Depth = depth;
 		
-		if (disable)
+		if (hideFace)
 		{
 			button.Material.SetColor("_TintColor", GUIItem.NO_COLOR);
 		}

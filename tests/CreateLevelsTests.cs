@@ -65,10 +65,10 @@ public class CreateLevelsTests : IDisposable
 	{
 		HandleData.UserName = "Bob";
 		Database.Instance.SetUsername();
-		return Ask("save_level", "user_id", "Bob", "level_name", name, "level_data", level);
+		return Post("save_level", "user_id", "Bob", "level_name", name, "level_data", level);
 	}
 	
-	string Ask(string page, params string[] fields)
+	string Post(string page, params string[] fields)
 	{
 		NameValueCollection form = new NameValueCollection();
 		for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
@@ -81,7 +81,7 @@ public class CreateLevelsTests : IDisposable
 		return File.Exists(path) ? File.ReadAllText(path) : null;
 	}
 	
-	static string Popup { get { return MenuManager.Instance.CurrentPopupName; } }
+	static string CurrentPopup { get { return MenuManager.Instance.CurrentPopupName; } }
 	
 	/// <summary>
 	/// Frames until the condition holds, at most the given seconds of them.
@@ -104,15 +104,15 @@ public class CreateLevelsTests : IDisposable
 		List<string> seen = new List<string>();
 		Assert.True(Until(() =>
 		{
-			if (seen.Count == 0 || seen[seen.Count - 1] != Popup) seen.Add(Popup);
+			if (seen.Count == 0 || seen[seen.Count - 1] != CurrentPopup) seen.Add(CurrentPopup);
 			return condition();
 		}));
 		return seen;
 	}
 	
-	static void NewLevel(int template)
+	static void NewLevel(int thumbnail)
 	{
-		TestGame.Run("click NEW", "wait 1", "click thumbnail " + template, "wait 3");
+		TestGame.Run("click NEW", "wait 1", "click thumbnail " + thumbnail, "wait 3");
 		Assert.Equal("LevelEditorMenu", MenuManager.Instance.CurrentMenuName);
 	}
 	
@@ -127,7 +127,7 @@ public class CreateLevelsTests : IDisposable
 	static void TestPlay()
 	{
 		TestGame.Run("click Test", "wait 3", "click 512 300");
-		Assert.True(Until(() => Popup == "TestCompletePopup"));
+		Assert.True(Until(() => CurrentPopup == "TestCompletePopup"));
 	}
 	
 	static string Text(string id)
@@ -147,14 +147,14 @@ public class CreateLevelsTests : IDisposable
 	static LevelEditorMenu Editor { get { return LevelEditorManager.Instance.GetComponent<LevelEditorMenu>(); } }
 	
 	#endregion
-	#region jobs
+	#region user levels, editor and publishing
 	
 	[Fact]
 	public void NewLevelFromTemplate()
 	{
 		Open(false);
 		TestGame.Run("click NEW", "wait 1");
-		Assert.Equal("LevelTemplatePopup", Popup);
+		Assert.Equal("LevelTemplatePopup", CurrentPopup);
 		Assert.Contains("thumbnail x6", GameScene.Show());
 		
 		TestGame.Run("click thumbnail 2", "wait 3");
@@ -215,8 +215,8 @@ public class CreateLevelsTests : IDisposable
 		NewLevel(2);
 		TestPlay();
 		TestGame.Run("click PUBLISH", "wait 1");
-		Assert.Equal("TestCompletePopup", Popup);
-		Assert.Equal(string.Empty, Ask("load_newest_levels"));
+		Assert.Equal("TestCompletePopup", CurrentPopup);
+		Assert.Equal(string.Empty, Post("load_newest_levels"));
 	}
 	
 	[Fact]
@@ -229,7 +229,7 @@ public class CreateLevelsTests : IDisposable
 		TestGame.Run("click textField");
 		GameScene.Type("Maze\n");
 		TestGame.Run("click back", "wait 1");
-		Assert.Equal("SavePopup", Popup);
+		Assert.Equal("SavePopup", CurrentPopup);
 		TestGame.Run("click SAVE", "wait 3");
 		Assert.Equal("UserLevelsMenu", MenuManager.Instance.CurrentMenuName);
 		Assert.Equal("Maze", Info(data, 0));
@@ -277,26 +277,26 @@ public class CreateLevelsTests : IDisposable
 	public void PublishAsksANameFirstThenShowsTheCodeAndTheLevelIsFoundByIt()
 	{
 		Open();
-		Ask("save_level", "user_id", "Ann", "level_name", "Other", "level_data", Template(2));
+		Post("save_level", "user_id", "Ann", "level_name", "Other", "level_data", Template(2));
 		NewLevel(2);
 		TestPlay();
 		GameScene.Type("Maze\n");
 		TestGame.Run("click PUBLISH", "wait 0.2");
-		Assert.Equal("UserNamePopup", Popup);
+		Assert.Equal("UserNamePopup", CurrentPopup);
 		
 		// Taken, then empty: refused.
 		GameScene.Type("ann\n");
 		Assert.True(Until(() => Text("EXISTS") == "Already exists!"));
 		GameScene.Type("\b\b\b\n");
 		Assert.Equal("Invalid username!", Text("EXISTS"));
-		Assert.Equal("UserNamePopup", Popup);
+		Assert.Equal("UserNamePopup", CurrentPopup);
 		
 		GameScene.Type("Bob\n");
-		List<string> popups = PopupsUntil(() => Popup == "PublishPopup");
+		List<string> popups = PopupsUntil(() => CurrentPopup == "PublishPopup");
 		Assert.Contains("WaitingPopup", popups);
 		string code = Text("PUBLISH_CODE");
 		Assert.Equal(4, code.Length);
-		Assert.Equal(Ask("load_level", "level_id", code), LevelData.ConvertLevelToTextAsset(LevelData.FloorObjectsLayer, LevelData.LevelObjectsLayer, LevelData.LevelObjectsRotation));
+		Assert.Equal(Post("load_level", "level_id", code), LevelData.ConvertLevelToTextAsset(LevelData.FloorObjectsLayer, LevelData.LevelObjectsLayer, LevelData.LevelObjectsRotation));
 		
 		TestGame.Run("click PUBLISH", "wait 3");
 		Assert.Equal("UserLevelsMenu", MenuManager.Instance.CurrentMenuName);
@@ -304,11 +304,11 @@ public class CreateLevelsTests : IDisposable
 		Assert.True(Shown("PLAY0"));
 		
 		// A newer level is what the shared levels menu shows first.
-		Ask("save_level", "user_id", "Ann", "level_name", "Newer", "level_data", Template(2));
+		Post("save_level", "user_id", "Ann", "level_name", "Newer", "level_data", Template(2));
 		TestGame.Run("click back", "wait 3", "click Shared", "wait 3");
 		Assert.Equal("Newer", Text("LevelName"));
 		TestGame.Run("click Search", "wait 1");
-		Assert.Equal("CodePopup", Popup);
+		Assert.Equal("CodePopup", CurrentPopup);
 		GameScene.Type(code.ToLower() + "\n");
 		TestGame.Run("wait 2");
 		Assert.Equal("Maze", Text("LevelName"));
@@ -326,12 +326,12 @@ public class CreateLevelsTests : IDisposable
 		Tap(5, 5);
 		TestPlay();
 		TestGame.Run("click PUBLISH");
-		Assert.True(Until(() => Popup == "PublishPopup"));
+		Assert.True(Until(() => CurrentPopup == "PublishPopup"));
 		Assert.Equal(code, Text("PUBLISH_CODE"));
 		Assert.Equal("Maze\n" + code, Info(data, 0));
 		Assert.Empty(HandleData.OpenIDs);
-		Assert.Equal(code + "\n", Ask("load_newest_levels"));
-		Assert.Equal('W', Ask("load_level", "level_id", code).Split('\n')[5][5]);
+		Assert.Equal(code + "\n", Post("load_newest_levels"));
+		Assert.Equal('W', Post("load_level", "level_id", code).Split('\n')[5][5]);
 	}
 	
 	[Fact]
@@ -343,10 +343,10 @@ public class CreateLevelsTests : IDisposable
 		{
 			string code = BobPublished("Maze", Template(3));
 			Seed(0, "Maze", code, Template(2));
-			Ask("download_level", "level_id", code);
-			Ask("download_level", "level_id", code);
-			Ask("rate_level", "user_id", "Ann", "level_id", code, "rating", "4");
-			Ask("rate_level", "user_id", "Cid", "level_id", code, "rating", "5");
+			Post("download_level", "level_id", code);
+			Post("download_level", "level_id", code);
+			Post("rate_level", "user_id", "Ann", "level_id", code, "rating", "4");
+			Post("rate_level", "user_id", "Cid", "level_id", code, "rating", "5");
 		});
 		Assert.Matches("^Code: [A-Z0-9]{4}\nDownloads: 2  Rating: 4.5$", Text("INFO0"));
 		
@@ -362,7 +362,7 @@ public class CreateLevelsTests : IDisposable
 	{
 		Open(true, () => Seed(0, "Maze", "ZZZZ"));
 		TestGame.Run("click PLAY0", "wait 1");
-		Assert.Equal("ErrorPopup", Popup);
+		Assert.Equal("ErrorPopup", CurrentPopup);
 		Assert.StartsWith("Your level was not found", Text("ERROR"));
 		
 		TestGame.Run("click ERROR", "wait 1");
@@ -392,10 +392,10 @@ public class CreateLevelsTests : IDisposable
 		TestGame.Run("click REMOVE0", "wait 0.5");
 		Assert.Equal("Remove", Text("APPLY"));
 		TestGame.Run("click APPLY");
-		List<string> popups = PopupsUntil(() => Popup == "MessagePopup");
+		List<string> popups = PopupsUntil(() => CurrentPopup == "MessagePopup");
 		Assert.Contains("WaitingPopup", popups);
 		Assert.StartsWith("Your level was successfully removed", Text("MESSAGE"));
-		Assert.Equal("Level not found.", Ask("load_level", "level_id", code));
+		Assert.Equal("Level not found.", Post("load_level", "level_id", code));
 		Assert.Equal("Shared", Info(data, 1));
 		Assert.Equal("Shared", Text("NAME0"));
 		Assert.False(Shown("PLAY0"));
@@ -412,7 +412,7 @@ public class CreateLevelsTests : IDisposable
 			Database.Instance.SetUsername();
 		});
 		TestGame.Run("click REMOVE0", "wait 0.5", "click APPLY", "wait 1");
-		Assert.Equal("ErrorPopup", Popup);
+		Assert.Equal("ErrorPopup", CurrentPopup);
 		Assert.Equal("Continue", Text("ERROR_BUTTON"));
 		TestGame.Run("click ERROR", "wait 0.5");
 		Assert.Equal("Maze\nABCD", Info(data, 0));
@@ -420,7 +420,7 @@ public class CreateLevelsTests : IDisposable
 		TestGame.Run("click LEVEL0", "wait 3");
 		TestPlay();
 		TestGame.Run("click PUBLISH", "wait 1");
-		Assert.Equal("ErrorPopup", Popup);
+		Assert.Equal("ErrorPopup", CurrentPopup);
 		Assert.Equal("Back to editor", Text("ERROR_BUTTON"));
 		TestGame.Run("click ERROR", "wait 0.5");
 		Assert.False(Editor.PublishMode);
@@ -506,9 +506,9 @@ public class CreateLevelsTests : IDisposable
 		GameScene.Type("New\n");
 		TestPlay();
 		TestGame.Run("click PUBLISH");
-		Assert.True(Until(() => Popup == "PublishPopup"));
+		Assert.True(Until(() => CurrentPopup == "PublishPopup"));
 		Assert.NotEqual(code, Text("PUBLISH_CODE"));
-		Assert.Equal("Maze", new ServerLevel(Ask("request_level", "level_id", code)).LevelName);
+		Assert.Equal("Maze", new ServerLevel(Post("request_level", "level_id", code)).LevelName);
 		Assert.Equal("New\n" + Text("PUBLISH_CODE"), Info(data, 1));
 	}
 	

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules the single-player jobs rest on: Ball's collisions played on small levels, Timer,
+/// The rules the single-player game rests on: Ball's collisions played on small levels, Timer,
 /// HandleData's save, load, conversion and unlocking, TrophyData, the level text round trip and
 /// MenuManager's transition.
 /// </summary>

@@ -23,9 +23,9 @@ public class SharedLevelsTests : IDisposable
 	static string LevelText()
 	{
 		StringBuilder text = new StringBuilder();
-		for (int r = 0; r < 20; r++) text.Append(r == 4 ? ".W.B...O..W..............." : new string('.', 26)).Append('\n');
-		for (int r = 0; r < 20; r++) text.Append(r == 4 ? "00010000000000000000000000" : new string('0', 26)).Append('\n');
-		for (int r = 0; r < 20; r++) text.Append(new string('0', 26)).Append('\n');
+		for (int r = 0; r < GlobalData.ROWS; r++) text.Append(r == 4 ? ".W.B...O..W..............." : new string('.', GlobalData.COLUMNS)).Append('\n');
+		for (int r = 0; r < GlobalData.ROWS; r++) text.Append(r == 4 ? "00010000000000000000000000" : new string('0', GlobalData.COLUMNS)).Append('\n');
+		for (int r = 0; r < GlobalData.ROWS; r++) text.Append(new string('0', GlobalData.COLUMNS)).Append('\n');
 		return text.ToString();
 	}
 	
@@ -332,7 +332,7 @@ public class SharedLevelsTests : IDisposable
 		Assert.Contains("text LevelName: Alpha\n", shown);
 		Assert.Equal(0, HandleData.Score);
 		
-		// The fourth star (the first unlit of three), one tag.
+		// The fourth star (the first unlit one; three are lit at first), one tag.
 		shown = TestGame.Run("click StarEmpty 0", "click TagFun", "click CONTINUE", "wait 3", "show");
 		Assert.Equal("SharedLevelsMenu", CurrentMenu);
 		Assert.Equal(1, HandleData.Score);

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The single-player jobs, played as a player would through the host's commands: start, level
+/// The single-player game, played as a player would through the host's commands: start, level
 /// select, play, level complete, main menu and old saves. The shipped levels: 1 walls, triangles
 /// and rings; 2 a rotator, spikes and up/downs that need exactly one tap; 3 a splitter and a
 /// breakable block; 4 teleports, a button and linked up/downs; 5 a line drawn by holding.

@@ -1,3 +1,4 @@
+// Part of the stand-in for the game's levels server (see Server.cs): its start from the command line.
 using System;
 using System.Threading;
 

@@ -80,7 +80,7 @@ namespace LevelServer
 		}
 		
 		/// <summary>
-		/// The address the game's baseURL setting takes (ends in "/php/").
+		/// The address for GlobalData.ServerURL (ends in "/php/").
 		/// </summary>
 		public string URL {
 			get { return "http://127.0.0.1:" + port + "/php/"; }

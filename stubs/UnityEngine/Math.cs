@@ -268,7 +268,7 @@ namespace UnityEngine
 
 		internal static void Reset() { rng = new System.Random(); }
 
-		/// <summary>Float in [min, max] (both inclusive).</summary>
+		/// <summary>Float in [min, max); max is never drawn here.</summary>
 		public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
 		/// <summary>Int in [min, max) (max exclusive); min when max &lt;= min.</summary>
 		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }

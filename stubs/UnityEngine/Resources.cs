@@ -108,10 +108,10 @@ namespace UnityEngine
 						else m.mainTexture = Load(p[1]) as Texture;
 						break;
 					case "color":
-						m.SetColor(p[1], new Color(F(p, 2, 1f), F(p, 3, 1f), F(p, 4, 1f), F(p, 5, 1f)));
+						m.SetColor(p[1], new Color(FloatAt(p, 2, 1f), FloatAt(p, 3, 1f), FloatAt(p, 4, 1f), FloatAt(p, 5, 1f)));
 						break;
 					case "float":
-						m.SetFloat(p[1], F(p, 2, 0f));
+						m.SetFloat(p[1], FloatAt(p, 2, 0f));
 						break;
 					default:
 						Debug.LogWarning("Material " + file + ": unknown line '" + raw.Trim() + "'");
@@ -121,7 +121,7 @@ namespace UnityEngine
 			return m;
 		}
 
-		static float F(string[] p, int i, float fallback)
+		static float FloatAt(string[] p, int i, float fallback)
 		{
 			return i < p.Length ? float.Parse(p[i], inv) : fallback;
 		}
@@ -166,13 +166,13 @@ namespace UnityEngine
 				switch (p[0])
 				{
 					case "scale":
-						owner.transform.m_LocalScale = new Vector3(F(p, 1, 1f), F(p, 2, 1f), F(p, 3, 1f));
+						owner.transform.m_LocalScale = new Vector3(FloatAt(p, 1, 1f), FloatAt(p, 2, 1f), FloatAt(p, 3, 1f));
 						break;
 					case "position":
-						owner.transform.m_LocalPosition = new Vector3(F(p, 1, 0f), F(p, 2, 0f), F(p, 3, 0f));
+						owner.transform.m_LocalPosition = new Vector3(FloatAt(p, 1, 0f), FloatAt(p, 2, 0f), FloatAt(p, 3, 0f));
 						break;
 					case "euler":
-						owner.transform.m_LocalRotation = Quaternion.Euler(F(p, 1, 0f), F(p, 2, 0f), F(p, 3, 0f));
+						owner.transform.m_LocalRotation = Quaternion.Euler(FloatAt(p, 1, 0f), FloatAt(p, 2, 0f), FloatAt(p, 3, 0f));
 						break;
 					case "component":
 						AddPrefabComponent(file, owner, p);
@@ -243,9 +243,9 @@ namespace UnityEngine
 			if (type == typeof(Vector3) || type == typeof(Vector2) || type == typeof(Color))
 			{
 				string[] p = value.Split(',');
-				if (type == typeof(Vector2)) return new Vector2(F(p, 0, 0f), F(p, 1, 0f));
-				if (type == typeof(Vector3)) return new Vector3(F(p, 0, 0f), F(p, 1, 0f), F(p, 2, 0f));
-				return new Color(F(p, 0, 1f), F(p, 1, 1f), F(p, 2, 1f), F(p, 3, 1f));
+				if (type == typeof(Vector2)) return new Vector2(FloatAt(p, 0, 0f), FloatAt(p, 1, 0f));
+				if (type == typeof(Vector3)) return new Vector3(FloatAt(p, 0, 0f), FloatAt(p, 1, 0f), FloatAt(p, 2, 0f));
+				return new Color(FloatAt(p, 0, 1f), FloatAt(p, 1, 1f), FloatAt(p, 2, 1f), FloatAt(p, 3, 1f));
 			}
 			if (typeof(Object).IsAssignableFrom(type))
 			{
