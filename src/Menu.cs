@@ -172,8 +172,8 @@ public class Menu : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Builds a centred field, its own face hidden, whose rectangle is horizontalTX by height. Its hit area is
-	/// horizontalTX + 2 by verticalTX + 2, whatever height is.
+	/// Builds a centred field, its own face hidden, whose rectangle is horizontalTX by height. Its
+	/// hit area is horizontalTX + 2 by verticalTX + 2, whatever height is.
 	/// </summary>
 	protected void InitTextField(GameObject prefab, int height)
 	{

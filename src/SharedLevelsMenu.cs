@@ -112,12 +112,12 @@ public class SharedLevelsMenu : Menu {
 		vertSides = 3;
 	}
 	
-/// <summary>
-/// Rebuilds every menu object under a new sharedLevelsMenu parent. Counters are zeroed first
-/// because InitTabs and InitLevelButtons add to them, and ResetPage must run before
-/// InitLevelButtons so numLevels is 10 and exactly ten slots are built.
-/// </summary>
-public void InitAssets() {
+	/// <summary>
+	/// Rebuilds every menu object under a new sharedLevelsMenu parent. Counters are zeroed first
+	/// because InitTabs and InitLevelButtons add to them, and ResetPage must run before
+	/// InitLevelButtons so numLevels is 10 and exactly ten slots are built.
+	/// </summary>
+	public void InitAssets() {
 		previousNumLevels = 0;
 		totalWidth = 0;
 		currentTotal = 0;
@@ -316,9 +316,8 @@ public void InitAssets() {
 	/// <summary>
 	/// A non-null array ends loading. A full tenth slot means another page may exist: numLevels
 	/// covers the pages up to this one and one more, and numPages becomes, e.g., 20/10 = 2 on page
-	/// 0, which enables the right arrow. Last
-	/// played (tab 3) never pages. A null array clears the preview and hides every thumbnail and
-	/// highlight instead.
+	/// 0, which enables the right arrow. Last played (tab 3) never pages. A null array clears the
+	/// preview and hides every thumbnail and highlight instead.
 	/// </summary>
 	public void UpdateLevels(ServerLevel[] _levels) {
 		if (_levels != null) {
@@ -598,9 +597,9 @@ public void InitAssets() {
 	
 	/// <summary>
 	/// Does nothing unless the selected slot holds a level. Runs when the player has a credit or
-	/// shared play is unlocked. The level ID is put at the
-	/// front of last played: with ten IDs, inserting makes eleven and index 10, the oldest, is
-	/// dropped; an ID already in the list keeps its place. A download is recorded only for a
+	/// shared play is unlocked. The level ID is put at the front of last played: with ten IDs,
+	/// inserting makes eleven and index 10, the oldest, is dropped; an ID already in the list keeps
+	/// its place. A download is recorded only for a
 	/// logged-in player who is not the author, and a credit is spent only when shared play is still
 	/// locked. Without credit, the lite build opens GiftMenu; otherwise a buy popup appears.
 	/// </summary>
