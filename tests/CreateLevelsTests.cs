@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -65,14 +64,7 @@ public class CreateLevelsTests : IDisposable
 	{
 		HandleData.UserName = "Bob";
 		Database.Instance.SetUsername();
-		return Post("save_level", "user_id", "Bob", "level_name", name, "level_data", level);
-	}
-	
-	string Post(string page, params string[] fields)
-	{
-		NameValueCollection form = new NameValueCollection();
-		for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
-		return server.Answer(page, form);
+		return TestGame.Post(server, "save_level", "user_id", "Bob", "level_name", name, "level_data", level);
 	}
 	
 	static string Info(string folder, int index)
@@ -216,7 +208,7 @@ public class CreateLevelsTests : IDisposable
 		TestPlay();
 		TestGame.Run("click PUBLISH", "wait 1");
 		Assert.Equal("TestCompletePopup", CurrentPopup);
-		Assert.Equal(string.Empty, Post("load_newest_levels"));
+		Assert.Equal(string.Empty, TestGame.Post(server, "load_newest_levels"));
 	}
 	
 	[Fact]
@@ -277,7 +269,7 @@ public class CreateLevelsTests : IDisposable
 	public void PublishAsksANameFirstThenShowsTheCodeAndTheLevelIsFoundByIt()
 	{
 		Open();
-		Post("save_level", "user_id", "Ann", "level_name", "Other", "level_data", Template(2));
+		TestGame.Post(server, "save_level", "user_id", "Ann", "level_name", "Other", "level_data", Template(2));
 		NewLevel(2);
 		TestPlay();
 		GameScene.Type("Maze\n");
@@ -296,7 +288,7 @@ public class CreateLevelsTests : IDisposable
 		Assert.Contains("WaitingPopup", popups);
 		string code = Text("PUBLISH_CODE");
 		Assert.Equal(4, code.Length);
-		Assert.Equal(Post("load_level", "level_id", code), LevelData.ConvertLevelToTextAsset(LevelData.FloorObjectsLayer, LevelData.LevelObjectsLayer, LevelData.LevelObjectsRotation));
+		Assert.Equal(TestGame.Post(server, "load_level", "level_id", code), LevelData.ConvertLevelToTextAsset(LevelData.FloorObjectsLayer, LevelData.LevelObjectsLayer, LevelData.LevelObjectsRotation));
 		
 		TestGame.Run("click PUBLISH", "wait 3");
 		Assert.Equal("UserLevelsMenu", MenuManager.Instance.CurrentMenuName);
@@ -304,7 +296,7 @@ public class CreateLevelsTests : IDisposable
 		Assert.True(Shown("PLAY0"));
 		
 		// A newer level is what the shared levels menu shows first.
-		Post("save_level", "user_id", "Ann", "level_name", "Newer", "level_data", Template(2));
+		TestGame.Post(server, "save_level", "user_id", "Ann", "level_name", "Newer", "level_data", Template(2));
 		TestGame.Run("click back", "wait 3", "click Shared", "wait 3");
 		Assert.Equal("Newer", Text("LevelName"));
 		TestGame.Run("click Search", "wait 1");
@@ -330,8 +322,8 @@ public class CreateLevelsTests : IDisposable
 		Assert.Equal(code, Text("PUBLISH_CODE"));
 		Assert.Equal("Maze\n" + code, Info(data, 0));
 		Assert.Empty(HandleData.OpenIDs);
-		Assert.Equal(code + "\n", Post("load_newest_levels"));
-		Assert.Equal('W', Post("load_level", "level_id", code).Split('\n')[5][5]);
+		Assert.Equal(code + "\n", TestGame.Post(server, "load_newest_levels"));
+		Assert.Equal('W', TestGame.Post(server, "load_level", "level_id", code).Split('\n')[5][5]);
 	}
 	
 	[Fact]
@@ -343,10 +335,10 @@ public class CreateLevelsTests : IDisposable
 		{
 			string code = BobPublished("Maze", Template(3));
 			Seed(0, "Maze", code, Template(2));
-			Post("download_level", "level_id", code);
-			Post("download_level", "level_id", code);
-			Post("rate_level", "user_id", "Ann", "level_id", code, "rating", "4");
-			Post("rate_level", "user_id", "Cid", "level_id", code, "rating", "5");
+			TestGame.Post(server, "download_level", "level_id", code);
+			TestGame.Post(server, "download_level", "level_id", code);
+			TestGame.Post(server, "rate_level", "user_id", "Ann", "level_id", code, "rating", "4");
+			TestGame.Post(server, "rate_level", "user_id", "Cid", "level_id", code, "rating", "5");
 		});
 		Assert.Matches("^Code: [A-Z0-9]{4}\nDownloads: 2  Rating: 4.5$", Text("INFO0"));
 		
@@ -395,7 +387,7 @@ public class CreateLevelsTests : IDisposable
 		List<string> popups = PopupsUntil(() => CurrentPopup == "MessagePopup");
 		Assert.Contains("WaitingPopup", popups);
 		Assert.StartsWith("Your level was successfully removed", Text("MESSAGE"));
-		Assert.Equal("Level not found.", Post("load_level", "level_id", code));
+		Assert.Equal("Level not found.", TestGame.Post(server, "load_level", "level_id", code));
 		Assert.Equal("Shared", Info(data, 1));
 		Assert.Equal("Shared", Text("NAME0"));
 		Assert.False(Shown("PLAY0"));
@@ -508,7 +500,7 @@ public class CreateLevelsTests : IDisposable
 		TestGame.Run("click PUBLISH");
 		Assert.True(Until(() => CurrentPopup == "PublishPopup"));
 		Assert.NotEqual(code, Text("PUBLISH_CODE"));
-		Assert.Equal("Maze", new ServerLevel(Post("request_level", "level_id", code)).LevelName);
+		Assert.Equal("Maze", new ServerLevel(TestGame.Post(server, "request_level", "level_id", code)).LevelName);
 		Assert.Equal("New\n" + Text("PUBLISH_CODE"), Info(data, 1));
 	}
 	

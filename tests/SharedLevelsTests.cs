@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Specialized;
 using System.Text;
 using Xunit;
 
@@ -29,21 +28,14 @@ public class SharedLevelsTests : IDisposable
 		return text.ToString();
 	}
 	
-	string Post(string page, params string[] fields)
-	{
-		NameValueCollection form = new NameValueCollection();
-		for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
-		return server.Answer(page, form);
-	}
-	
 	string Publish(string user, string name)
 	{
-		return Post("save_level", "user_id", user, "level_name", name, "level_data", LevelText());
+		return TestGame.Post(server, "save_level", "user_id", user, "level_name", name, "level_data", LevelText());
 	}
 	
 	void Rate(string user, string code, int rating, int tag1, int tag2)
 	{
-		Post("rate_level", "user_id", user, "level_id", code, "rating", rating.ToString(), "tag1", tag1.ToString(), "tag2", tag2.ToString());
+		TestGame.Post(server, "rate_level", "user_id", user, "level_id", code, "rating", rating.ToString(), "tag1", tag1.ToString(), "tag2", tag2.ToString());
 	}
 	
 	/// <summary>
@@ -51,7 +43,7 @@ public class SharedLevelsTests : IDisposable
 	/// </summary>
 	string[] Stored(string code)
 	{
-		return Post("request_level", "level_id", code).Split('\n');
+		return TestGame.Post(server, "request_level", "level_id", code).Split('\n');
 	}
 	
 	/// <summary>
@@ -95,7 +87,7 @@ public class SharedLevelsTests : IDisposable
 		string popular = Publish("ann", "Played a lot");
 		string rated = Publish("ann", "Well rated");
 		Publish("ann", "Latest");
-		for (int i = 0; i < 3; i++) Post("download_level", "level_id", popular);
+		for (int i = 0; i < 3; i++) TestGame.Post(server, "download_level", "level_id", popular);
 		Rate("cat", rated, 5, 0, -1);
 		Start();
 		
@@ -145,7 +137,7 @@ public class SharedLevelsTests : IDisposable
 		Publish("dan", "Plain");
 		Rate("cat", rated, 4, 2, 5);
 		Rate("eve", rated, 4, 5, 2);
-		for (int i = 0; i < 3; i++) Post("download_level", "level_id", rated);
+		for (int i = 0; i < 3; i++) TestGame.Post(server, "download_level", "level_id", rated);
 		Start();
 		
 		string shown = OpenShared();
@@ -368,7 +360,7 @@ public class SharedLevelsTests : IDisposable
 		string code = Publish("ann", "Alpha");
 		Publish("ann", "Beta");
 		Publish("bob", "Gamma");
-		for (int i = 0; i < 3; i++) Post("download_level", "level_id", code);
+		for (int i = 0; i < 3; i++) TestGame.Post(server, "download_level", "level_id", code);
 		
 		string shown = Start("ann");
 		string data = UnityEngine.Application.persistentDataPath;
@@ -411,7 +403,7 @@ public class SharedLevelsTests : IDisposable
 		OpenShared();
 		
 		ServerLevel[] levels = new ServerLevel[10];
-		Database.Instance.PreloadLevels(Post("load_newest_levels", "index", "0"), levels);
+		Database.Instance.PreloadLevels(TestGame.Post(server, "load_newest_levels", "index", "0"), levels);
 		TestGame.Run("wait 1");
 		Assert.All(levels, level => Assert.NotNull(level));
 		

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.IO;
 using System.Reflection;
 using System.Reflection.Emit;
@@ -44,6 +45,16 @@ public static class TestGame
 		il.EmitCalli(OpCodes.Calli, CallingConventions.Standard, typeof(void), Type.EmptyTypes, null);
 		il.Emit(OpCodes.Ret);
 		((Action)method.CreateDelegate(typeof(Action)))();
+	}
+	
+	/// <summary>
+	/// Posts a form to the levels server stand-in as the game does; fields are name, value pairs.
+	/// </summary>
+	public static string Post(LevelServer.Server server, string page, params string[] fields)
+	{
+		NameValueCollection form = new NameValueCollection();
+		for (int i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
+		return server.Answer(page, form);
 	}
 	
 	/// <summary>
